@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class OwlSprite
+{
+    public string Name;
+    public Sprite Sprite;
+}

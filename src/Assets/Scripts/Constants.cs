@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public static class Constants
+{
+	public static readonly int MAX_STAGE = 500;
+	public static readonly int MAP_ROW = 4;
+	public static readonly int MAP_COL = 4;
+	public static readonly int ROW = 9;
+	public static readonly int COL = 9;
+	public static readonly float BLOCK_WIDTH = 0.782f;
+	public static readonly float BLOCK_HEIGHT = 0.782f;
+	public static readonly float MARGIN_BOTTOM = 1.4f;
+	public static readonly float WORLDMAP_CAMERA_MOVING_SPEED = 1.1f;
+	public static readonly int WORLDMAP_VIEW_MAXSTAGE = 100;
+	public static readonly int BLOCK_MATCH_DELAYCOUNT = 10;
+	public static readonly float ANIMATION_DURATION = 0.2f;
+	public static readonly float BLOCK_DESTROY_TIME = 0.4f;
+	public static readonly float BLOCK_DROP_SPEED = 0.1f;
+	public static readonly float BLOCK_UPGRADE_SPEED = 0.2f;
+	public static readonly float BLOCK_CREATE_SPEED = 0.01f;
+	public static readonly float BLOCK_CREATE_DELAY = 0.2f;
+	public static readonly float BONUS_TIME_DELAY = 0.12f;
+	public static readonly float LINE_WAIT_TIME = 0.25f;
+	public static readonly float DOUBLELINE_WAIT_TIME = 0.4f;
+	public static readonly float LINE_DESTROY_SPEED = 0.05f;
+	public static readonly float LINE_SPECIAL_SPEED = 0.065f;
+	public static readonly float BOMB_SHAKE_TIME = 0.1f;
+	public static readonly float BOMB_WAIT_TIME = 0.2f;
+	public static readonly float BOMB_LAST_TIME = 0.2f;
+	public static readonly float BOMB_LAST_SPEED = 0.2f;
+	public static readonly float RAINBOW_TIME = 2.0f;
+	public static readonly float RAINBOW_SCALE_TIME = 0.5f;
+	public static readonly float RAINBOW_WAIT_TIME = 1.5f;
+	public static readonly float RAINBOW_BOMBWAIT_TIME = 1.0f;
+	public static readonly float RAINBOW_CHANGE_TIME = 0.2f;
+	public static readonly float RAINBOW_SCALE_TIME2 = 0.3f;
+	public static readonly float RAINBOW_DESTROY_TIME = 0.3f;
+	public static readonly float RAINBOW_BURST_SPEED = 0.15f;
+	public static readonly float RAINBOW_START_WAITTIME = 0.8f;
+	public static readonly float RAINBOW_FIRSTBLOCK_DESTROY_TIME = 0.3f;
+	public static readonly float DOUBLERAINBOW_SHAKE_TIME = 0.5f;
+	public static readonly float WAIT_BEFORE_POTENTIAL_MATCH_CHECK = 3.0f;
+	public static readonly float GRAVITY_VIEW_TIME = 5.0f;
+	public static readonly float SURFFLE_WAIT_TIME = 1.0f;
+	public static readonly float CLEAR_WAIT_TIME = 0.5f;
+	public static readonly string INQUIRE_URL = "http://support.example/consult?gameCode=witch&partnerCode=publisher&lcCountry=US&lcLocale=en&device=%EB%94%94%EB%B0%94%EC%9D%B4%EC%8A%A4%EC%A0%95%EB%B3%B4&osVersion=OS%EB%B2%84%EC%A0%84";
+	public static readonly string POLICY_URL = "http://terms.example/privacy.html";
+	public static readonly string MARKET_URL = "https://play.google.com/store/apps/details?id=com.Calronex.FlowerWitch";
+	public static readonly float[] OPTION_SPEED = new float[] { 1.0f, 1.5f, 0.7f };
+}

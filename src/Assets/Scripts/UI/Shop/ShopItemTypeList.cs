@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ShopItemTypeList
+{
+    public ShopItemType type;
+    public bool isEnable;
+}

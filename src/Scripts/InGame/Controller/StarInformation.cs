@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class StarInfomation
+{
+	public UISprite parent;
+	public UISprite overide;
+}
