@@ -1,0 +1,238 @@
+// Stand-in for UnityEngine.GameObject: components, activation (Awake/OnEnable/OnDisable) and the scene's root list.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        static readonly List<GameObject> roots = new List<GameObject>();
+
+        internal readonly List<Component> components = new List<Component>();
+        bool activeSelfValue = true;
+        bool wasActive;
+        Transform transformValue;
+
+        public GameObject()
+        {
+            transformValue = new Transform();
+            transformValue.Attach(this);
+            components.Add(transformValue);
+            roots.Add(this);
+            wasActive = true;
+        }
+
+        public GameObject(string name) : this()
+        {
+            this.name = name;
+        }
+
+        public Transform transform { get { return transformValue; } }
+
+        public GameObject gameObject { get { return this; } }
+
+        public bool activeSelf { get { return activeSelfValue; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || !activeSelfValue || IsAsset)
+                    return false;
+                Transform parent = transformValue.parent;
+                return parent == null || parent.gameObject.activeInHierarchy;
+            }
+        }
+
+        // Objects under a prefab holder never take part in the scene (Unity's prefab assets).
+        internal bool IsAsset
+        {
+            get
+            {
+                for (Transform t = transformValue; t != null; t = t.parent)
+                {
+                    if (t.gameObject.isAssetHolder)
+                        return true;
+                }
+                return false;
+            }
+        }
+        internal bool isAssetHolder;
+
+        internal static IEnumerable<GameObject> AllObjects()
+        {
+            var stack = new List<GameObject>(roots);
+            for (int i = 0; i < stack.Count; i++)
+            {
+                GameObject go = stack[i];
+                yield return go;
+                foreach (Transform child in go.transform.children)
+                    stack.Add(child.gameObject);
+            }
+        }
+
+        internal static void RemoveRoot(GameObject go)
+        {
+            roots.Remove(go);
+        }
+
+        internal static void AddRoot(GameObject go)
+        {
+            if (!roots.Contains(go))
+                roots.Add(go);
+        }
+
+        internal static void DestroyAll()
+        {
+            foreach (GameObject go in new List<GameObject>(roots))
+                go.destroyed = true;
+            foreach (GameObject go in AllObjects())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components)
+                    c.destroyed = true;
+            }
+            roots.Clear();
+        }
+
+        public void SetActive(bool value)
+        {
+            if (destroyed)
+                return;
+            activeSelfValue = value;
+            RefreshActive();
+        }
+
+        // Runs Awake/OnEnable or OnDisable on this object and its children when their state changes.
+        internal void RefreshActive()
+        {
+            bool now = activeInHierarchy;
+            if (now == wasActive)
+            {
+                if (now)
+                    foreach (Transform child in transformValue.children.ToArray())
+                        child.gameObject.RefreshActive();
+                return;
+            }
+            wasActive = now;
+            if (now)
+            {
+                foreach (Component c in components.ToArray())
+                    if (c is Behaviour b) b.BecameActive();
+                foreach (Transform child in transformValue.children.ToArray())
+                    child.gameObject.RefreshActive();
+            }
+            else
+            {
+                foreach (Transform child in transformValue.children.ToArray())
+                    child.gameObject.RefreshActive();
+                foreach (Component c in components.ToArray())
+                    if (c is Behaviour b) b.BecameInactive();
+            }
+        }
+
+        // Called once a new object (or clone) is in place: active ones wake up.
+        internal void Activated()
+        {
+            wasActive = false;
+            foreach (Transform child in transformValue.children)
+                child.gameObject.MarkInactive();
+            RefreshActive();
+        }
+
+        void MarkInactive()
+        {
+            wasActive = false;
+            foreach (Transform child in transformValue.children)
+                child.gameObject.MarkInactive();
+        }
+
+        internal bool WasActive { get { return wasActive; } }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type);
+            c.Attach(this);
+            components.Add(c);
+            if (c is Behaviour b && wasActive)
+                b.BecameActive();
+            return c;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component c in components)
+            {
+                if (c is T found && Alive(c))
+                    return found;
+            }
+            return default(T);
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return transformValue.CollectInChildren<T>();
+        }
+
+        internal void DestroyObject()
+        {
+            if (wasActive)
+            {
+                activeSelfValue = false;
+                RefreshActive();
+            }
+            foreach (GameObject go in new List<GameObject>(SelfAndDescendants()))
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components)
+                    c.destroyed = true;
+            }
+            if (transformValue.parent != null)
+                transformValue.parent.children.Remove(transformValue);
+            RemoveRoot(this);
+        }
+
+        IEnumerable<GameObject> SelfAndDescendants()
+        {
+            yield return this;
+            foreach (Transform child in transformValue.children)
+                foreach (GameObject go in child.gameObject.SelfAndDescendants())
+                    yield return go;
+        }
+
+        // Copies this hierarchy (objects and empty components); the caller fills in component fields.
+        internal GameObject CloneTree(Dictionary<object, object> map)
+        {
+            var copy = new GameObject(name);
+            copy.activeSelfValue = activeSelfValue;
+            copy.wasActive = false;
+            map[this] = copy;
+            map[transformValue] = copy.transformValue;
+            foreach (Component c in components)
+            {
+                if (c is Transform)
+                    continue;
+                var cc = (Component)Activator.CreateInstance(c.GetType());
+                cc.Attach(copy);
+                if (c is Behaviour b)
+                    ((Behaviour)cc).enabledValue = b.enabledValue;
+                copy.components.Add(cc);
+                map[c] = cc;
+            }
+            foreach (Transform child in transformValue.children)
+            {
+                GameObject childCopy = child.gameObject.CloneTree(map);
+                childCopy.transform.SetParentInternal(copy.transformValue, false);
+                childCopy.transform.localPosition = child.localPosition;
+                childCopy.transform.localRotation = child.localRotation;
+                childCopy.transform.localScale = child.localScale;
+            }
+            return copy;
+        }
+    }
+}
