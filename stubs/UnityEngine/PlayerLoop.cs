@@ -60,6 +60,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>Other stand-ins advance here each frame, after coroutines and Invoke (DOTween, Spine).</summary>
@@ -70,9 +71,18 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>The loaded scene's name (SceneManager.GetActiveScene), set by whoever loads it.</summary>
+        public static string SceneName { get; set; } = "Main";
+
         internal static void Register(Behaviour b)
         {
             behaviours.Add(b);
+        }
+
+        /// <summary>Runs an action on the next frame, as a device's callback would arrive.</summary>
+        internal static void NextFrame(Action action)
+        {
+            nextFrame.Add(action);
         }
 
         internal static MethodInfo FindMessage(Type type, string name, int argc)
@@ -106,6 +116,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
+            Input.BeginFrame();
             Time.unscaledDeltaTime = FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.unscaledTime += FrameTime;
@@ -142,6 +153,12 @@ namespace UnityEngine
             {
                 if (b is MonoBehaviour mb && mb.invokes.Count > 0 && !mb.destroyed)
                     RunInvokes(mb);
+            }
+            Action[] queued = nextFrame.ToArray();
+            nextFrame.Clear();
+            foreach (Action a in queued)
+            {
+                try { a(); } catch (Exception e) { Debug.LogException(e); }
             }
             FrameUpdate?.Invoke();
             foreach (Behaviour b in list)
@@ -257,11 +274,13 @@ namespace UnityEngine
         {
             GameObject.DestroyAll();
             behaviours.Clear();
+            nextFrame.Clear();
             Time.timeScale = 1f;
             Time.time = 0;
             Time.unscaledTime = 0;
             Time.frameCount = 0;
             QuitRequested = false;
+            Input.Reset();
             Resetting?.Invoke();
         }
     }

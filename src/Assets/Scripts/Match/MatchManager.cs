@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Match.InGame.Feever.Common;
-using PathologicalGames;
 
 public partial class MatchManager : Singleton<MatchManager>
 {

@@ -1,4 +1,3 @@
-using BitBenderGames;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;

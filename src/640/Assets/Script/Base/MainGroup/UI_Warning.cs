@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using Spine.Unity;
-using I2.Loc;
 
 public class Warning : MonoBehaviour
 {

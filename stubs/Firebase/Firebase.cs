@@ -1,0 +1,126 @@
+// Stand-in for the Firebase SDK (App, Analytics, Messaging, Remote Config): dependencies are available;
+// analytics events are recorded and printed; remote-config values come from the local JSON file named by
+// the FIREBASE_REMOTE_CONFIG_PATH setting (no file: the fetch fails).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace Firebase
+{
+    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavilableMissing, UnavailablePermission, UnavailableUpdaterequired, UnavailableUpdating, UnavailableOther }
+
+    public class FirebaseApp
+    {
+        public static DependencyStatus CheckDependencies()
+        {
+            return DependencyStatus.Available;
+        }
+    }
+}
+
+namespace Firebase.Analytics
+{
+    public class Parameter
+    {
+        public string Name { get; private set; }
+        public object Value { get; private set; }
+
+        public Parameter(string name, string value) { Name = name; Value = value; }
+        public Parameter(string name, long value) { Name = name; Value = value; }
+        public Parameter(string name, double value) { Name = name; Value = value; }
+    }
+
+    public static class FirebaseAnalytics
+    {
+        /// <summary>Every event logged, as "name param=value".</summary>
+        public static readonly List<string> Logged = new List<string>();
+
+        static void Record(string line)
+        {
+            Logged.Add(line);
+            Console.WriteLine("[Analytics] " + line);
+        }
+
+        public static void LogEvent(string name, string parameterName, int parameterValue) { Record(name + " " + parameterName + "=" + parameterValue); }
+        public static void LogEvent(string name, string parameterName, long parameterValue) { Record(name + " " + parameterName + "=" + parameterValue); }
+        public static void LogEvent(string name, string parameterName, double parameterValue) { Record(name + " " + parameterName + "=" + parameterValue); }
+        public static void LogEvent(string name, string parameterName, string parameterValue) { Record(name + " " + parameterName + "=" + parameterValue); }
+
+        public static void LogEvent(string name, params Parameter[] parameters)
+        {
+            var parts = new List<string>();
+            foreach (Parameter p in parameters ?? new Parameter[0])
+                parts.Add(p.Name + "=" + p.Value);
+            Record(name + " " + string.Join(",", parts));
+        }
+
+        public static void SetCurrentScreen(string screenName, string screenClass)
+        {
+            Record("screen " + screenName);
+        }
+    }
+}
+
+namespace Firebase.Messaging
+{
+    public class TokenReceivedEventArgs : EventArgs
+    {
+    }
+
+    public class MessageReceivedEventArgs : EventArgs
+    {
+    }
+
+    public static class FirebaseMessaging
+    {
+        public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+        public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
+
+        internal static bool Subscribed { get { return TokenReceived != null && MessageReceived != null; } }
+    }
+}
+
+namespace Firebase.RemoteConfig
+{
+    public struct ConfigValue
+    {
+        public string StringValue { get; internal set; }
+    }
+
+    public static class FirebaseRemoteConfig
+    {
+        static Dictionary<string, string> fetched;
+        static Dictionary<string, string> activated = new Dictionary<string, string>();
+
+        public static Task FetchAsync(TimeSpan cacheExpiration)
+        {
+            string path = Environment.GetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_PATH");
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+                return Task.FromException(new Exception("remote config fetch failed"));
+            fetched = new Dictionary<string, string>();
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
+            {
+                foreach (JsonProperty p in doc.RootElement.EnumerateObject())
+                    fetched[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText();
+            }
+            return Task.CompletedTask;
+        }
+
+        public static bool ActivateFetched()
+        {
+            if (fetched == null)
+                return false;
+            activated = fetched;
+            fetched = null;
+            return true;
+        }
+
+        public static ConfigValue GetValue(string key)
+        {
+            activated.TryGetValue(key, out string value);
+            return new ConfigValue { StringValue = value ?? string.Empty };
+        }
+    }
+}
