@@ -1,0 +1,12 @@
+public enum ObjectPoolType
+{
+    MAPTILES,
+    BLOCKS,
+    TILES,
+    LOCKS,
+    SPINES,
+    EFFECTS,
+    GRAVITYS,
+    UI,
+    MASK,
+}

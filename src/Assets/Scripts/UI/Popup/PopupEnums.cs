@@ -1,0 +1,34 @@
+public enum PopupAnimationType
+{
+    NONE,
+    MOVE,
+    BACKMOVE,
+    UPSCALE,
+    DOWNSCALE,
+}
+
+/// <summary> 게임속도 (Constants.OPTION_SPEED 의 인덱스) </summary>
+public enum OPTION_SPEED_STATE
+{
+    NORMAL = 0,
+    FAST = 1,
+    DOUBLE = 2,
+    LIMIT_SPEED = 3,
+}
+
+/// <summary> 로컬라이징 코드 (값 = TEXT_DATA 의 TEXT_ID) </summary>
+public enum LOCALIZE_CODE
+{
+    STAGE_LOCALIZE_CODE = 57,
+    GAME_SPEED_LOCALIZE_CODE = 200,
+    NORMAL_LOCALIZE_CODE = 201,
+    FAST_LOCALIZE_CODE = 202,
+    DOUBLE_SPEED_LOCALIZE_CODE = 203,
+    NOT_LOGIN_LOCALIZE_CODE = 204,
+    LOGIN_ED_LOCALIZE_CODE = 205,
+    LOGIN_CANCEL_LOCALIZE_CODE = 206,
+    SAVE_LOCALIZE_CODE = 207,
+    SAVE_FAIL_ERROR_LOCALIZE_CODE = 208,
+    LOAD_LOCALIZE_CODE = 209,
+    LOAD_FAIL_ERROR_LOCALIZE_CODE = 210,
+}
