@@ -87,7 +87,7 @@ public static class GameCenter {
 		PlayGamesPlatform.Instance.SignOut();
 	}
 
-	public static void ReportLeaderboard(string _leaderId, long _score, Action<bool> _callback)
+	public static void ReportLeaderboard(string _leaderId, long _score, Action<bool> _callback = null)
 	{
 		if (!Authenticated || string.IsNullOrEmpty(_leaderId)) {
 
@@ -229,7 +229,7 @@ public static class GameCenter {
 		return mAchievements[_achId] >= 100;
 	}
 
-	public static void UnlockAchievement(string _achId, Action<bool> _callback)
+	public static void UnlockAchievement(string _achId, Action<bool> _callback = null)
 	{
 		if (!Authenticated || string.IsNullOrEmpty(_achId)) {
 			if (_callback != null) {

@@ -433,7 +433,7 @@ public partial class MatchManager : Singleton<MatchManager>
             {
                 tile.FillGoldTile();
             }
-            if (IsGemState(tile.Block) == GemState.NORMAL || IsGemState(tile.Block) == GemState.DRAW)
+            if (tile.Block != null && (IsGemState(tile.Block) == GemState.NORMAL || IsGemState(tile.Block) == GemState.DRAW))
             {
                 if (IsCurrentMapGem(tile))
                 {

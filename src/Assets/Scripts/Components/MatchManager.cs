@@ -206,7 +206,7 @@ public partial class MatchManager : Singleton<MatchManager>
         var max = Mathf.Abs(tile.X - GetCurrentMapPosX()) >= Mathf.Abs(tile.X - (GetCurrentMapPosX() + Constants.ROW - 1)) ? Mathf.Abs(tile.X - GetCurrentMapPosX()) : Mathf.Abs(tile.X - (GetCurrentMapPosX() + Constants.ROW - 1));
         var maxY = Mathf.Abs(tile.Y - GetCurrentMapPosY()) >= Mathf.Abs(tile.Y - (GetCurrentMapPosY() + Constants.COL - 1)) ? Mathf.Abs(tile.Y - GetCurrentMapPosY()) : Mathf.Abs(tile.Y - (GetCurrentMapPosY() + Constants.COL - 1));
 
-        isGoldTile = isGoldTile | GetGoldTile(goldLight: true) > 0 ? true : false;
+        isGoldTile = isGoldTile | GetGoldTile(isCurrentMap: true) > 0 ? true : false;
         tile.Block.GemState = GemState.PROTECTED;
         if (!isItem)
         {

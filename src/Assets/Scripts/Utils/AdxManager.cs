@@ -202,6 +202,16 @@ public static class AdxManager
             TopBannerGlow.Instance._IsActive = false;
         }
     }
+
+    // 광고제거 구매 후 배너를 내린다
+    public static void DestroyBannerView()
+    {
+        for (int i = 0; i < AllBannerID.Length; i++)
+        {
+            MoPubAndroid.ShowBanner(AllBannerID[i], false);
+        }
+        TopBannerGlow.Instance._IsActive = false;
+    }
     #endregion
 
     #region Reward
@@ -238,7 +248,7 @@ public static class AdxManager
     {
         Singleton<AudioManager>.Instance.ADUnMute();
         Playing = false;
-        Singleton<AdManager>.Instance.RewardAction();
+        RewardAction?.Invoke();
         LoadRewardVideoAD();
     }
 
