@@ -37,27 +37,12 @@ namespace UnityEngine
         {
             get
             {
-                if (destroyed || !activeSelfValue || IsAsset)
+                if (destroyed || !activeSelfValue)
                     return false;
                 Transform parent = transformValue.parent;
                 return parent == null || parent.gameObject.activeInHierarchy;
             }
         }
-
-        // Objects under a prefab holder never take part in the scene (Unity's prefab assets).
-        internal bool IsAsset
-        {
-            get
-            {
-                for (Transform t = transformValue; t != null; t = t.parent)
-                {
-                    if (t.gameObject.isAssetHolder)
-                        return true;
-                }
-                return false;
-            }
-        }
-        internal bool isAssetHolder;
 
         internal static IEnumerable<GameObject> AllObjects()
         {
@@ -172,6 +157,28 @@ namespace UnityEngine
                     return found;
             }
             return default(T);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (Component c in components)
+            {
+                if (c is T t && Alive(c))
+                    found.Add(t);
+            }
+            return found.ToArray();
+        }
+
+        /// <summary>The first active object of that name.</summary>
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in AllObjects())
+            {
+                if (go.name == name && go.activeInHierarchy)
+                    return go;
+            }
+            return null;
         }
 
         public T[] GetComponentsInChildren<T>()

@@ -98,6 +98,7 @@ namespace UnityEngine
             GameObject source = original is Component oc ? oc.gameObject : original as GameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject copy = source.CloneTree(map);
+            copy.name = source.name + "(Clone)";
             foreach (var pair in map)
             {
                 if (pair.Key is Component from)

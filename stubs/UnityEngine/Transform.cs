@@ -89,6 +89,12 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
+        public void SetAsLastSibling()
+        {
+            if (parentValue != null && parentValue.children.Remove(this))
+                parentValue.children.Add(this);
+        }
+
         public Transform GetChild(int index)
         {
             return children[index];
