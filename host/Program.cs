@@ -159,13 +159,13 @@ public static class ConsolePlayer
             GameManager game = Singleton<GameManager>.Instance;
             text.AppendLine($"== scene {game.CurrentSceneState}, state {game.CurrentGameState}");
 
-            foreach (string screen in new[] { "Prologue", "Title", "WorldMapUI", "ThreeMatchUI", "TutorialUI" })
+            foreach (MonoBehaviour screen in new MonoBehaviour[] { UnityEngine.Object.FindObjectOfType<PrologueUI>(), UnityEngine.Object.FindObjectOfType<TitleUI>(),
+                UnityEngine.Object.FindObjectOfType<WorldMapUI>(), UnityEngine.Object.FindObjectOfType<ThreeMatchUI>(), UnityEngine.Object.FindObjectOfType<TutorialUI>() })
             {
-                GameObject obj = GameObject.Find(screen);
-                if (obj != null)
-                    Labels(text, obj, screen);
+                if (screen != null)
+                    Labels(text, screen.gameObject, screen.name);
             }
-            if (GameObject.Find("WorldMapUI") != null)
+            if (UnityEngine.Object.FindObjectOfType<WorldMapUI>() != null)
                 Stages(text);
             if (game.CurrentSceneState == SceneState.THREEMATCH && game.LevelInfo.MapTiles != null)
                 Board(text, game);
@@ -211,7 +211,8 @@ public static class ConsolePlayer
         static void Board(StringBuilder text, GameManager game)
         {
             MatchManager match = Singleton<MatchManager>.Instance;
-            text.AppendLine($"[board] map {game.CurrentMapOrder + 1}/{game.LevelInfo.MapIndexList.Count}");
+            int maps = game.LevelInfo.MapIndexList.Count;
+            text.AppendLine($"[board] map {Math.Min(game.CurrentMapOrder + 1, maps)}/{maps}");
             text.AppendLine("     " + string.Join("", Enumerable.Range(1, Constants.COL).Select(c => $"{c,-6}")));
             for (int r = 0; r < Constants.ROW; r++)
             {

@@ -102,6 +102,15 @@ public class MoPubBase
 
 public static class MoPubManager
 {
+    static MoPubManager()
+    {
+        PlayerLoop.Resetting += () =>
+        {
+            OnAdLoadedEvent = null; OnAdFailedEvent = null; OnInterstitialLoadedEvent = null; OnInterstitialFailedEvent = null;
+            OnInterstitialDismissedEvent = null; OnInterstitialExpiredEvent = null; OnInterstitialShownEvent = null;
+        };
+    }
+
     public static event Action<string, float> OnAdLoadedEvent;
     public static event Action<string, string> OnAdFailedEvent;
     public static event Action<string> OnInterstitialLoadedEvent;
@@ -184,6 +193,11 @@ public class MoPubAndroid : MoPubBase
 public static class ADXGDPR
 {
     public static event Action<string> OnADXConsentCompleted;
+
+    static ADXGDPR()
+    {
+        PlayerLoop.Resetting += () => OnADXConsentCompleted = null;
+    }
 
     internal static void Complete(string adUnitId)
     {

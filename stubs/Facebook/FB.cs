@@ -11,6 +11,11 @@ namespace Facebook.Unity
         /// <summary>How many times the app was activated.</summary>
         public static int ActivateAppCount;
 
+        static FB()
+        {
+            UnityEngine.PlayerLoop.Resetting += () => { IsInitialized = false; ActivateAppCount = 0; };
+        }
+
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             IsInitialized = true;

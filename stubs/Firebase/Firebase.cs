@@ -37,6 +37,11 @@ namespace Firebase.Analytics
         /// <summary>Every event logged, as "name param=value".</summary>
         public static readonly List<string> Logged = new List<string>();
 
+        static FirebaseAnalytics()
+        {
+            UnityEngine.PlayerLoop.Resetting += () => Logged.Clear();
+        }
+
         static void Record(string line)
         {
             Logged.Add(line);
@@ -75,6 +80,11 @@ namespace Firebase.Messaging
 
     public static class FirebaseMessaging
     {
+        static FirebaseMessaging()
+        {
+            UnityEngine.PlayerLoop.Resetting += () => { TokenReceived = null; MessageReceived = null; };
+        }
+
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
@@ -93,6 +103,11 @@ namespace Firebase.RemoteConfig
     {
         static Dictionary<string, string> fetched;
         static Dictionary<string, string> activated = new Dictionary<string, string>();
+
+        static FirebaseRemoteConfig()
+        {
+            UnityEngine.PlayerLoop.Resetting += () => { fetched = null; activated = new Dictionary<string, string>(); };
+        }
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {

@@ -21,6 +21,11 @@ namespace GooglePlayGames
         public readonly HashSet<string> UnlockedAchievements = new HashSet<string>();
         public readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
 
+        static PlayGamesPlatform()
+        {
+            PlayerLoop.Resetting += () => instance = null;
+        }
+
         public static PlayGamesPlatform Instance { get { return instance ?? (instance = new PlayGamesPlatform()); } }
 
         public static bool DebugLogEnabled { get; set; }

@@ -68,6 +68,11 @@ namespace UnityEngine
     {
         static ISocialPlatform active;
 
+        static Social()
+        {
+            PlayerLoop.Resetting += () => active = null;
+        }
+
         public static ISocialPlatform Active
         {
             get { return active ?? (active = new LocalPlatform()); }

@@ -437,7 +437,7 @@ public static class GameScene
         Set(popup, "depth", depth);
         if (titleText > 0)
         {
-            AddItem(popup, "localizeList", "tooltip", "title", "label", Label("Title", body), "localizeNumber", titleText);
+            AddItem(popup, "localizeList", "tooltip", "title", "label", Label("Heading", body), "localizeNumber", titleText);
         }
         Button("Close", body, new Vector3(250f, 400f, 0f));
         list.Add(popup);

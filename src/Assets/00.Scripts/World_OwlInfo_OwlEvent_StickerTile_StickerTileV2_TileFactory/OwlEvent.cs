@@ -388,7 +388,7 @@ public class OwlEvent : MonoBehaviour
     {
         if (trackEntry.Animation.Name == "move_in")
         {
-            if (PlayerPrefs.GetInt("OwlTutorial", 0) == 0)
+            if (PlayerPrefs.GetInt("OwlTutorial", 0) == 0 && !Singleton<GameManager>.Instance.Auto)
             {
                 TutorialUI.Instance.StartTutorial(true, 122);
                 PlayerPrefs.SetInt("OwlTutorial", 1);

@@ -30,7 +30,7 @@ public partial class MatchManager : Singleton<MatchManager>
             case LevelType.SCORE:
                 break;
             case LevelType.JEWEL:
-                for(int i = 0; i < _Auto_MatchTileList.Count; i++)
+                for(int i = 0; i < _Auto_MatchTileList.Count && i < ThreeMatchUI.Instance.missions.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(ThreeMatchUI.Instance.missions[i].code))
                     {
@@ -50,7 +50,7 @@ public partial class MatchManager : Singleton<MatchManager>
             case LevelType.SKILL_JEWEL:
                 _Auto_MatchTileList.Sort((a, b) =>
                 {
-                    for (int i = 0; i < _Auto_MatchTileList.Count; i++)
+                    for (int i = 0; i < _Auto_MatchTileList.Count && i < ThreeMatchUI.Instance.missions.Count; i++)
                     {
                         if (!string.IsNullOrEmpty(ThreeMatchUI.Instance.missions[i].code))
                         {
