@@ -170,6 +170,10 @@ public static class ConsolePlayer
             if (game.CurrentSceneState == SceneState.THREEMATCH && game.LevelInfo.MapTiles != null)
                 Board(text, game);
 
+            ObjectPools uiPool = Singleton<ObjectPoolManager>.Instance.UI;
+            foreach (GameObject shown in uiPool.ObjectPoolList.Values.SelectMany(p => p.UsedObjectList).Where(o => o.activeInHierarchy))
+                Labels(text, shown, "ui " + shown.name);
+
             GameObject popups = GameObject.Find("Popups");
             if (popups != null)
             {
