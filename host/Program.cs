@@ -90,10 +90,12 @@ public static class ConsolePlayer
             return Singleton<GameManager>.Instance.GameCamera.WorldToScreenPoint(world);
         }
 
+        // A finger stays down a few frames.
         static void Tap(Vector3 screen)
         {
             Input.SetPointer(screen, true);
-            PlayerLoop.Frame();
+            for (int i = 0; i < 3; i++)
+                PlayerLoop.Frame();
             Input.SetPointer(screen, false);
             PlayerLoop.Frame();
         }

@@ -21,6 +21,9 @@ namespace GooglePlayGames
         public readonly HashSet<string> UnlockedAchievements = new HashSet<string>();
         public readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
 
+        /// <summary>The Google Play screens opened.</summary>
+        public readonly List<string> ScreensShown = new List<string>();
+
         static PlayGamesPlatform()
         {
             PlayerLoop.Resetting += () => instance = null;
@@ -95,16 +98,19 @@ namespace GooglePlayGames
 
         public void ShowAchievementsUI()
         {
+            ScreensShown.Add("achievements");
             Console.WriteLine("[Google Play Games] achievements screen opens");
         }
 
         public void ShowLeaderboardUI()
         {
+            ScreensShown.Add("leaderboard");
             Console.WriteLine("[Google Play Games] leaderboard screen opens");
         }
 
         public void ShowLeaderboardUI(string leaderboardId)
         {
+            ScreensShown.Add("leaderboard " + leaderboardId);
             Console.WriteLine("[Google Play Games] leaderboard screen opens: " + leaderboardId);
         }
 

@@ -47,6 +47,9 @@ namespace UnityEngine
             if (info.Kind != JsonTypeInfoKind.Object)
                 return;
             info.Properties.Clear();
+            Type type = info.Type;
+            if (type.GetConstructor(Type.EmptyTypes) == null)
+                info.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             foreach (FieldInfo f in info.Type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (!Object.Serialized(f))
