@@ -127,13 +127,13 @@ public static class ConsolePlayer
             if (dot <= 0)
                 throw new ArgumentException("Name.Method");
             string name = target.Substring(0, dot), method = target.Substring(dot + 1);
-            GameObject obj = GameObject.Find(name);
-            if (obj == null)
+            MonoBehaviour[] components = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.name == name).ToArray();
+            if (components.Length == 0)
             {
                 Console.WriteLine("no active object " + name);
                 return;
             }
-            foreach (MonoBehaviour component in obj.GetComponents<MonoBehaviour>())
+            foreach (MonoBehaviour component in components)
             {
                 MethodInfo m = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                     .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));

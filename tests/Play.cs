@@ -123,6 +123,39 @@ public sealed class Play : IDisposable
             }
     }
 
+    public static bool Shown(ObjectPools pool, string name)
+    {
+        return pool.ObjectPoolList.Values.SelectMany(p => p.UsedObjectList).Any(o => o.activeInHierarchy && o.name == name);
+    }
+
+    // A board with no possible move: 2x2 tiles of four colours.
+    public static void NoMoveBoard()
+    {
+        for (int r = 1; r <= 9; r++)
+            for (int c = 1; c <= 9; c++)
+                Put(r, c, "G1" + ((r % 2) * 2 + c % 2));
+    }
+
+    /// <summary>Makes a match of three gems of colour 4 in row 5, columns 3 to 5, by swapping (4,5) down.</summary>
+    public static void MatchInRowFive(Play play)
+    {
+        Put(5, 3, "G14"); Put(5, 4, "G14"); Put(4, 5, "G14"); Put(5, 5, "G11");
+        play.Do("swap 4 5 D");
+    }
+
+    public const string RemoteConfig = "{\"STAGE_REWARD\":\"40\",\"ADS_REWARD\":\"150\",\"CONTINUE_GOLD\":\"90\",\"BALLOON_TIME\":\"4\",\"BALLOON_PLAY\":\"2\","
+        + "\"INTERSTITIAL_ADS\":\"1\",\"REVIEW_STAGE\":\"3\",\"ADS_STAGE\":\"1\",\"DAILY1\":\"25,0,0\",\"DAILY2\":\"0,1,0\",\"DAILY3\":\"30,0,0\","
+        + "\"DAILY4\":\"20,1,0\",\"DAILY5\":\"40,0,0\",\"DAILY6\":\"0,2,0\",\"DAILY7\":\"100,1,1\",\"ITEM1_PRICE\":\"55\",\"ITEM2_PRICE\":\"85\",\"ITEM3_PRICE\":\"125\"}";
+
+    public static Play WithRemoteConfig(Dictionary<string, object> prefs)
+    {
+        return new Play(prefs: prefs, before: dir =>
+        {
+            File.WriteAllText(Path.Combine(dir, "remote.json"), RemoteConfig);
+            Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_PATH", Path.Combine(dir, "remote.json"));
+        });
+    }
+
     public static T Find<T>() where T : UnityEngine.Object
     {
         return UnityEngine.Object.FindObjectOfType<T>();

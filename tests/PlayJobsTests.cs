@@ -8,24 +8,11 @@ using Xunit;
 /// <summary>One test a job of the game (1 to 9): start, prologue, title, map, stage start, matching, specials, pieces, missions.</summary>
 public class PlayJobsTests
 {
-    public const string RemoteConfig = "{\"STAGE_REWARD\":\"40\",\"ADS_REWARD\":\"150\",\"CONTINUE_GOLD\":\"90\",\"BALLOON_TIME\":\"4\",\"BALLOON_PLAY\":\"2\","
-        + "\"INTERSTITIAL_ADS\":\"1\",\"REVIEW_STAGE\":\"3\",\"ADS_STAGE\":\"1\",\"DAILY1\":\"25,0,0\",\"DAILY2\":\"0,1,0\",\"DAILY3\":\"30,0,0\","
-        + "\"DAILY4\":\"20,1,0\",\"DAILY5\":\"40,0,0\",\"DAILY6\":\"0,2,0\",\"DAILY7\":\"100,1,1\",\"ITEM1_PRICE\":\"55\",\"ITEM2_PRICE\":\"85\",\"ITEM3_PRICE\":\"125\"}";
-
-    public static Play WithRemoteConfig(Dictionary<string, object> prefs)
-    {
-        return new Play(prefs: prefs, before: dir =>
-        {
-            File.WriteAllText(Path.Combine(dir, "remote.json"), RemoteConfig);
-            Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_PATH", Path.Combine(dir, "remote.json"));
-        });
-    }
-
     [Fact]
     public void StartLoadsDataSavedProgressAndStartsTheSdks()
     {
         var prefs = new Dictionary<string, object> { { "Prologue", 1 }, { "Acorn", 55 }, { "Stage", 3 }, { "BGM", 0 }, { "Localize", "Korean" } };
-        using (var play = WithRemoteConfig(prefs))
+        using (var play = Play.WithRemoteConfig(prefs))
         {
             play.Do("wait 1");
             Assert.Equal(SceneState.TITLE, play.Scene);

@@ -8,26 +8,6 @@ using Xunit;
 /// <summary>One test a job of the game (10 to 18): shuffle and hint, clear, out of moves, items, owl, story, pause, options, language.</summary>
 public class PlayJobsTests2
 {
-    public static bool Shown(ObjectPools pool, string name)
-    {
-        return pool.ObjectPoolList.Values.SelectMany(p => p.UsedObjectList).Any(o => o.activeInHierarchy && o.name == name);
-    }
-
-    // A board with no possible move: 2x2 tiles of four colours.
-    public static void NoMoveBoard()
-    {
-        for (int r = 1; r <= 9; r++)
-            for (int c = 1; c <= 9; c++)
-                Play.Put(r, c, "G1" + ((r % 2) * 2 + c % 2));
-    }
-
-    /// <summary>Makes a match of three gems of colour 4 in row 5, columns 3 to 5, by swapping (4,5) down.</summary>
-    public static void MatchInRowFive(Play play)
-    {
-        Play.Put(5, 3, "G14"); Play.Put(5, 4, "G14"); Play.Put(4, 5, "G14"); Play.Put(5, 5, "G11");
-        play.Do("swap 4 5 D");
-    }
-
     [Fact]
     public void IdleShowsAHintAndNoPossibleMoveShuffles()
     {
@@ -38,13 +18,13 @@ public class PlayJobsTests2
                 o => o.activeInHierarchy && o.name.EndsWith("_hint"));
 
             Play.Quiet();
-            NoMoveBoard();
+            Play.NoMoveBoard();
             Play.Match.EndMatchingProcess(true);
             Assert.Equal(GameState.SURFFLE, play.State);
             play.Do("wait 1.1");
-            Assert.True(Shown(Singleton<ObjectPoolManager>.Instance.UI, "Suffle"));
+            Assert.True(Play.Shown(Singleton<ObjectPoolManager>.Instance.UI, "Suffle"));
             Assert.True(play.Until(() => play.State == GameState.READY, 5));
-            Assert.False(Shown(Singleton<ObjectPoolManager>.Instance.UI, "Suffle"));
+            Assert.False(Play.Shown(Singleton<ObjectPoolManager>.Instance.UI, "Suffle"));
         }
     }
 
@@ -55,7 +35,7 @@ public class PlayJobsTests2
         {
             Play.Quiet();
             GameData.score = 590;
-            MatchInRowFive(play);
+            Play.MatchInRowFive(play);
             Assert.True(play.Until(() => play.State == GameState.BONUSTIME, 5));
             Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 30));
             play.Do("tap 1 1", "wait 2");
@@ -82,14 +62,14 @@ public class PlayJobsTests2
         {
             Play.Quiet();
             GameData.move = 6;
-            MatchInRowFive(play);
-            Assert.True(play.Until(() => Shown(Singleton<ObjectPoolManager>.Instance.UI, "Warning"), 5));
+            Play.MatchInRowFive(play);
+            Assert.True(play.Until(() => Play.Shown(Singleton<ObjectPoolManager>.Instance.UI, "Warning"), 5));
             Assert.Contains("Only 5 moves left!", play.Screen);
             Assert.True(play.Until(() => play.State == GameState.READY, 5));
 
             Play.Quiet();
             GameData.move = 1;
-            MatchInRowFive(play);
+            Play.MatchInRowFive(play);
             Assert.True(play.Until(() => Play.Popup("ContinuePopup") != null, 10));
             Assert.Contains("MoveText: Moves +5", play.Screen);
 
@@ -133,7 +113,7 @@ public class PlayJobsTests2
         {
             Play.Quiet();
             GameData.continued = 1;
-            MatchInRowFive(play);
+            Play.MatchInRowFive(play);
             Assert.True(play.Until(() => play.State == GameState.TUTORIAL, 10));
             OwlEvent owl = Singleton<ThreeMatchUI>.Instance.owl;
             Assert.True(owl.owlEnable);

@@ -88,6 +88,22 @@ namespace UnityEngine
             return null;
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new List<T>();
+            foreach (GameObject go in GameObject.AllObjects())
+            {
+                if (!go.activeInHierarchy)
+                    continue;
+                foreach (Component c in go.components)
+                {
+                    if (c is T t && Alive(c))
+                        found.Add(t);
+                }
+            }
+            return found.ToArray();
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return Instantiate(original, null);

@@ -105,7 +105,7 @@ public static class GameScene
 
         // 화면별 오브젝트
         gameManager.PrologueSceneList = new List<GameObject> { BuildPrologue(uiRoot) };
-        gameManager.TitleSceneList = new List<GameObject> { BuildTitle(uiRoot) };
+        gameManager.TitleSceneList = new List<GameObject> { BuildTitle(uiRoot, sceneName == "Main") };
         gameManager.WorldMapSceneList = new List<GameObject> { BuildWorldMap(uiRoot, root) };
         // 화면은 매니저 다음에 깨어난다
         uiRoot.transform.SetAsLastSibling();
@@ -152,10 +152,14 @@ public static class GameScene
         return obj;
     }
 
-    static GameObject BuildTitle(GameObject uiRoot)
+    // Test 씬에는 시작 처리가 없다 (GameManager 가 직접 데이터를 부른다)
+    static GameObject BuildTitle(GameObject uiRoot, bool startUp)
     {
         GameObject obj = Obj("Title", uiRoot);
-        obj.AddComponent<TitleUI>();
+        if (startUp)
+        {
+            obj.AddComponent<TitleUI>();
+        }
         Label("Logo", obj, "Flower Witch");
         Button("Start", obj, new Vector3(0f, -400f, 0f));
         return obj;
