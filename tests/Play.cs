@@ -113,6 +113,9 @@ public sealed class Play : IDisposable
     /// <summary>Fills rows with gems of colours that make no match, so a test controls every match.</summary>
     public static void Quiet(int fromRow = 1, int toRow = 9)
     {
+        // the matching checks of the last drop (ten frames later) are done first
+        for (int i = 0; i < 12; i++)
+            PlayerLoop.Frame();
         int[] pattern = { 0, 1, 2, 3 };
         for (int r = fromRow; r <= toRow; r++)
             for (int c = 1; c <= 9; c++)

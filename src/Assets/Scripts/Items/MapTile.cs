@@ -80,10 +80,14 @@ public class MapTile : MonoBehaviour
             return;
         }
 
-        // 락이 먼저 맞는다
+        // 락이 먼저 맞고, 락 아래의 블럭은 그대로 남는다
         if (Lock != null)
         {
             DamageLock(1);
+            if (Block != null && Block.GemState == GemState.PROTECTED)
+            {
+                Block.GemState = GemState.NORMAL;
+            }
             return;
         }
 
