@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Missions, moves and stars, continuing, and the special items with their buy popup.</summary>
+public class FlowRuleTests
+{
+    [Fact]
+    public void CupsFallingOntoExitsAreDeliveredAndClearTheCupMission()
+    {
+        using (var play = Play.AtStage(8))
+        {
+            Play.Quiet(3, 9);
+            Assert.Equal("A10", Play.Code(2, 3));
+            Play.Put(5, 1, "G14"); Play.Put(5, 2, "G14"); Play.Put(4, 3, "G24"); Play.Put(5, 3, "G11");
+            play.Do("swap 4 3 D");
+            Assert.True(play.Until(() => play.Screen.Contains("Count: 1 / 2"), 15));
+            Assert.True(play.Until(() => Play.Match.GetDelivery() == 1, 2));
+            Assert.False(Singleton<ThreeMatchUI>.Instance.MissionClearCheck());
+        }
+    }
+
+    [Fact]
+    public void StarsFollowTheStagePointsAndMovesTheirLabel()
+    {
+        using (var play = Play.AtStage(2))
+        {
+            ThreeMatchUI ui = Singleton<ThreeMatchUI>.Instance;
+            int[] steps = { 0, GameData.score_1st, GameData.score_2nd, GameData.score_3rd };
+            for (int star = 1; star <= 3; star++)
+            {
+                Play.Quiet();
+                GameData.score = steps[star] - 10;
+                Play.MatchInRowFive(play);
+                Assert.True(play.Until(() => play.State == GameState.READY, 10));
+                Assert.True(GameData.star >= star);
+                Assert.True(Play.Find<ThreeMatchUI>().transform.Find("Top/Star" + star + "/Fill").gameObject.activeSelf);
+            }
+            Assert.Contains($"Move: {GameData.move}", play.Screen);
+            Assert.Equal(17, GameData.move);
+            ui.AddMove(2);
+            Assert.Contains("Move: 19", play.Screen);
+        }
+    }
+
+    [Fact]
+    public void ContinueBuysMovesWithAcornsOrAnAdAndSendsAPoorPlayerToTheShop()
+    {
+        foreach (int acorns in new[] { 500, 0 })
+        {
+            using (var play = Play.AtStage(2, acorns: acorns))
+            {
+                Play.Quiet();
+                GameData.move = 1;
+                Play.MatchInRowFive(play);
+                Assert.True(play.Until(() => Play.Popup("ContinuePopup") != null, 10));
+                play.Do("wait 1", "click ContinuePopup.BuyContinue", "wait 1");
+                if (acorns > 0)
+                {
+                    Assert.Equal(acorns - GameSystemData.CONTINUE_GOLD, play.Prefs("Acorn").GetInt32());
+                    Assert.True(play.Until(() => play.State == GameState.READY, 5));
+                    Assert.Equal(GameSystemData.CONTINUE_MOVE, GameData.move);
+                    Assert.Equal(1, GameData.continued);
+                }
+                else
+                {
+                    Assert.NotNull(Play.Popup("ShopPopup"));
+                    Assert.Equal(0, GameData.move);
+                    play.Do("click ShopPopup.OnCencel", "wait 1", "click ContinuePopup.AdsContinue", "wait 2");
+                    Assert.True(play.Until(() => play.State == GameState.READY, 5));
+                    Assert.Equal(GameSystemData.CONTINUE_MOVE, GameData.move);
+                }
+            }
+        }
+    }
+
+    [Fact]
+    public void LineAndRainbowItemsWorkAndTheBuyPopupSellsForAcornsOrAnAd()
+    {
+        using (var play = Play.AtStage(7, acorns: 100))
+        {
+            Play.Quiet(1, 8);
+            int before = GameData.score;
+            play.Do("click ITEM2.UseItem", "tap 3 3");
+            Assert.True(play.Until(() => play.State == GameState.READY, 15));
+            Assert.True(GameData.score - before >= 17 * GameSystemData.BASE_SCORE);
+
+            Play.Quiet(1, 8);
+            int colour = Play.Match.GetSameCodeBlockList("G11", true).Count;
+            before = GameData.score;
+            Play.Put(3, 3, "G11");
+            play.Do("click ITEM3.UseItem", "tap 3 3");
+            Assert.True(play.Until(() => play.State == GameState.READY, 15));
+            Assert.True(GameData.score - before >= colour * GameSystemData.BASE_SCORE);
+            Assert.Equal(0, play.Prefs("ITEM2").GetInt32());
+            Assert.Equal(0, play.Prefs("ITEM3").GetInt32());
+
+            play.Do("click ITEM2.UseItem", "wait 1", "click BuyItemPopup.BuyItem", "wait 1");
+            Assert.Equal(1, play.Prefs("ITEM2").GetInt32());
+            Assert.Equal(100 - 80, play.Prefs("Acorn").GetInt32());
+
+            play.Do("click ITEM3.UseItem", "wait 1", "click BuyItemPopup.BuyItem", "wait 1");
+            Assert.NotNull(Play.Popup("ShopPopup"));
+            play.Do("click ShopPopup.OnCencel", "wait 1", "click BuyItemPopup.OnAds", "wait 1");
+            Assert.Equal(GameState.USEITEM, play.State);
+            play.Do("tap 3 3");
+            Assert.True(play.Until(() => play.State == GameState.READY || play.State == GameState.BONUSTIME, 15));
+            Assert.Equal(0, UserData.data.SpecialItem3);
+            Assert.False(GameData.adsItemCheck);
+        }
+    }
+}
