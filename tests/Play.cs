@@ -110,19 +110,19 @@ public sealed class Play : IDisposable
         cell.Block.Code = code;
     }
 
-    /// <summary>Fills rows with gems of colours that make no match, so a test controls every match.</summary>
-    public static void Quiet(int fromRow = 1, int toRow = 9)
+    /// <summary>Fills rows with gems of four colours (all but the avoided one) that make no match, so a test controls every match.</summary>
+    public static void Quiet(int fromRow = 1, int toRow = 9, int avoid = 4)
     {
         // the matching checks of the last drop (ten frames later) are done first
         for (int i = 0; i < 12; i++)
             PlayerLoop.Frame();
-        int[] pattern = { 0, 1, 2, 3 };
+        int[] palette = Enumerable.Range(0, 5).Where(c => c != avoid).ToArray();
         for (int r = fromRow; r <= toRow; r++)
             for (int c = 1; c <= 9; c++)
             {
                 MapTile cell = Cell(r, c);
                 if (cell != null && cell.Block != null && cell.Block.BlockType == BlockType.GEM)
-                    Put(r, c, "G1" + pattern[(r * 2 + c) % 4]);
+                    Put(r, c, "G1" + palette[(r * 2 + c) % 4]);
             }
     }
 
@@ -139,11 +139,11 @@ public sealed class Play : IDisposable
                 Put(r, c, "G1" + ((r % 2) * 2 + c % 2));
     }
 
-    /// <summary>Makes a match of three gems of colour 4 in row 5, columns 3 to 5, by swapping (4,5) down.</summary>
-    public static void MatchInRowFive(Play play)
+    /// <summary>Makes a match of three gems of colour 4 in a row (5 unless told), columns 3 to 5, by swapping the third down.</summary>
+    public static void MatchInRowFive(Play play, int row = 5)
     {
-        Put(5, 3, "G14"); Put(5, 4, "G14"); Put(4, 5, "G14"); Put(5, 5, "G11");
-        play.Do("swap 4 5 D");
+        Put(row, 3, "G14"); Put(row, 4, "G14"); Put(row - 1, 5, "G14"); Put(row, 5, "G11");
+        play.Do($"swap {row - 1} 5 D");
     }
 
     public const string RemoteConfig = "{\"STAGE_REWARD\":\"40\",\"ADS_REWARD\":\"150\",\"CONTINUE_GOLD\":\"90\",\"BALLOON_TIME\":\"4\",\"BALLOON_PLAY\":\"2\","
