@@ -110,4 +110,31 @@ public class FlowRuleTests
             Assert.False(GameData.adsItemCheck);
         }
     }
+
+    [Fact]
+    public void AClearOpensTheDiaryTellsTheResultStoryAsksForAReviewAndReportsToGooglePlay()
+    {
+        using (var play = Play.AtStage(2, more: new Dictionary<string, object> { { "Stage", 5 }, { "TotalStar", 2 } }))
+        {
+            GameCenter.Login(null);
+            Play.Quiet();
+            Singleton<ThreeMatchUI>.Instance.missions.ForEach(m => m.isClear = true);
+            Play.MatchInRowFive(play);
+            Assert.True(play.Until(() => Play.Popup("InGameDiaryPopup") != null, 30));
+            Assert.Contains("DiaryText: " + PARSINGDATA.FINDTEXT(301), play.Screen);
+            Assert.Equal(1, play.Prefs("Diary1").GetInt32());
+
+            play.Do("wait 1", "click InGameDiaryPopup.OnCencel");
+            Assert.True(play.Until(() => play.State == GameState.TUTORIAL, 5));
+            play.Do("wait 1");
+            Assert.Contains(PARSINGDATA.FINDTEXT(406), play.Screen);
+            play.Do("click TutorialUI.SkipTutorial");
+            Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 5));
+            play.Do("tap 1 1");
+            Assert.True(play.Until(() => Play.Popup("ReviewPopup") != null, 5));
+            Assert.Equal(1, play.Prefs("Review").GetInt32());
+            Assert.Contains("ACHIEVEMENT_STAR_3", GooglePlayGames.PlayGamesPlatform.Instance.UnlockedAchievements);
+            Assert.True(GooglePlayGames.PlayGamesPlatform.Instance.ReportedScores["YOUR_LEADERBOARD_ID"] > 0);
+        }
+    }
 }

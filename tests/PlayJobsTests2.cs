@@ -208,6 +208,9 @@ public class PlayJobsTests2
                 Assert.Contains("Context: Your purchases have been restored.", play.Screen);
                 play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnLanguage", "wait 1");
                 Assert.NotNull(Play.Popup("LanguagePopup"));
+                play.Do("click LanguagePopup.OnCencel", "wait 1", "click OptionPopup.OnLogin");
+                Assert.False(GameCenter.Authenticated);
+                Assert.Contains("Login: Log in", play.Screen);
             }
             finally
             {
