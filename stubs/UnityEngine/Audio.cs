@@ -22,7 +22,6 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
         public bool playOnAwake = true;
-        public bool mute;
 
         public bool isPlaying
         {
