@@ -22,6 +22,21 @@ public class FlowRuleTests
     }
 
     [Fact]
+    public void GemsFallThroughTheTeleportPastTheWall()
+    {
+        using (var play = Play.AtStage(8))
+        {
+            Play.Quiet();
+            Assert.Equal("M20", Play.Cell(5, 5).Code);
+            play.Do("click ITEM2.UseItem", "tap 7 5");
+            Assert.True(play.Until(() => play.State == GameState.READY, 15));
+            for (int r = 6; r <= 9; r++)
+                Assert.NotNull(Play.Code(r, 5));
+            Assert.Equal(BlockDirection.DOWN, Play.Cell(6, 5).Direction);
+        }
+    }
+
+    [Fact]
     public void StarsFollowTheStagePointsAndMovesTheirLabel()
     {
         using (var play = Play.AtStage(2))

@@ -163,6 +163,26 @@ public class PlayJobsTests2
     }
 
     [Fact]
+    public void ItemTutorialWaitsForItsItemAndTheItemIsFreeThere()
+    {
+        using (var play = Play.OnMap(3))
+        {
+            play.Do("click WorldMapUI.OnStage 3");
+            Assert.True(play.Until(() => play.State == GameState.TUTORIAL, 10));
+            Assert.Contains(PARSINGDATA.FINDTEXT(404), play.Screen);
+            play.Do("wait 0.6", "tap 1 1", "wait 0.6");
+            Assert.Contains(PARSINGDATA.FINDTEXT(405), play.Screen);
+            play.Do("tap 1 1", "wait 0.6", "click ITEM2.UseItem");
+            Assert.Equal(GameState.TUTORIAL, play.State);
+            play.Do("click ITEM1.UseItem");
+            Assert.Equal(GameState.ITEMTUTORIAL, play.State);
+            play.Do("tap 5 5");
+            Assert.True(play.Until(() => play.State == GameState.READY, 10));
+            Assert.Equal(1, UserData.data.SpecialItem1);
+        }
+    }
+
+    [Fact]
     public void PauseTogglesSoundSavesCyclesSpeedAndExitsToTheMap()
     {
         using (var play = Play.AtStage(2))
