@@ -160,6 +160,11 @@ public static class ConsolePlayer
             var text = new StringBuilder();
             GameManager game = Singleton<GameManager>.Instance;
             text.AppendLine($"== scene {game.CurrentSceneState}, state {game.CurrentGameState}");
+            AudioSource bgm = UnityEngine.Object.FindObjectOfType<AudioManager>()?.gameObject.GetComponents<AudioSource>().FirstOrDefault(s => s.loop && s.clip != null);
+            if (bgm != null)
+                text.AppendLine($"[music] {bgm.clip.name}{(bgm.isPlaying ? "" : " stopped")}{(bgm.volume <= 0 ? " muted" : "")}");
+            if (MoPubAndroid.BannersShown.Count > 0)
+                text.AppendLine("[ad banner] " + string.Join(", ", MoPubAndroid.BannersShown));
 
             foreach (MonoBehaviour screen in new MonoBehaviour[] { UnityEngine.Object.FindObjectOfType<PrologueUI>(), UnityEngine.Object.FindObjectOfType<TitleUI>(),
                 UnityEngine.Object.FindObjectOfType<WorldMapUI>(), UnityEngine.Object.FindObjectOfType<ThreeMatchUI>(), UnityEngine.Object.FindObjectOfType<TutorialUI>() })
@@ -213,7 +218,7 @@ public static class ConsolePlayer
             text.AppendLine("[stages] " + string.Join(" ", list));
         }
 
-        // The current map: block codes, # before a locked cell, s/i/g after stone, ice and gold floors.
+        // The current map: block codes, # before a locked cell, s/i/g after stone, ice and gold floors, * on a hinted gem.
         static void Board(StringBuilder text, GameManager game)
         {
             MatchManager match = Singleton<MatchManager>.Instance;
@@ -227,6 +232,8 @@ public static class ConsolePlayer
                 {
                     MapTile tile = match.GetMapTile(match.GetCurrentMapPosX() + r, match.GetCurrentMapPosY() + c);
                     string cell = tile == null ? "." : tile.Code.StartsWith("M2") ? "XXX" : tile.Block == null ? "---" : tile.Block.Code;
+                    if (tile != null && tile.Block != null && tile.Block.GetComponentInChildren<Effect>() != null)
+                        cell += "*";
                     if (tile != null && tile.Lock != null)
                         cell = "#" + cell;
                     if (tile != null && tile.Tile != null)

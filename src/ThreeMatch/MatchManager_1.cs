@@ -197,7 +197,7 @@ public partial class MatchManager : Singleton<MatchManager>
                     increaseTile.Block = increaseBlock;
                     increaseBlock.Parent = increaseTile;
                     ThreeMatchUI.Instance.MissionUpdate(increaseBlock.Code, LevelType.EXT_BLOCK, 1, true);
-                    break;
+                    return;
                 }
             } while (blockTileList.Count >= 1);
             if (blockTileList.Count <= 0)
@@ -243,7 +243,7 @@ public partial class MatchManager : Singleton<MatchManager>
                     increaseTile.Tile = icTile;
                     icTile.Parent = increaseTile;
                     ThreeMatchUI.Instance.MissionUpdate(icTile.Code, LevelType.ICE_TILE, 1, true);
-                    break;
+                    return;
                 }
             } while (iceTileList.Count >= 1);
             if (iceTileList.Count <= 0)

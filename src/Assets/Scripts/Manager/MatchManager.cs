@@ -167,9 +167,9 @@ public partial class MatchManager : Singleton<MatchManager>
         });
         _Auto_MatchTileList.Sort((a, b) =>
         {
-            if (a.UseAbility())
+            if (a.UseAbility() && !b.UseAbility())
                 return -1;
-            else if(b.UseAbility())
+            else if(b.UseAbility() && !a.UseAbility())
                 return 1;
             return 0;
         });
@@ -177,9 +177,9 @@ public partial class MatchManager : Singleton<MatchManager>
         {
             _Auto_MatchTileList.Sort((a, b) =>
             {
-                if (a.UseObstacle())
+                if (a.UseObstacle() && !b.UseObstacle())
                     return -1;
-                else if(b.UseObstacle())
+                else if(b.UseObstacle() && !a.UseObstacle())
                     return 1;
                 return 0;
             });
@@ -199,7 +199,7 @@ public partial class MatchManager : Singleton<MatchManager>
             _Auto_GetMatchingList();
             _Auto_MatchTileList.Sort((a, b) =>
             {
-                return UnityEngine.Random.Range(-1, 2);
+                return a == b ? 0 : UnityEngine.Random.Range(-1, 2);
             });
             _Auto_MatchTileList.Sort((a, b) =>
             {
@@ -209,9 +209,9 @@ public partial class MatchManager : Singleton<MatchManager>
             });
             _Auto_MatchTileList.Sort((a, b) =>
             {
-                if (a.UseAbility())
+                if (a.UseAbility() && !b.UseAbility())
                     return -1;
-                else if (b.UseAbility())
+                else if (b.UseAbility() && !a.UseAbility())
                     return 1;
                 return 0;
             });
@@ -219,9 +219,9 @@ public partial class MatchManager : Singleton<MatchManager>
             {
                 _Auto_MatchTileList.Sort((a, b) =>
                 {
-                    if (a.UseObstacle())
+                    if (a.UseObstacle() && !b.UseObstacle())
                         return -1;
-                    else if (b.UseObstacle())
+                    else if (b.UseObstacle() && !a.UseObstacle())
                         return 1;
                     return 0;
                 });
