@@ -104,4 +104,21 @@ public class BoardPieceTests
             Assert.Equal(4, Play.Match.GetGoldTile(true));
         }
     }
+
+    [Fact]
+    public void TheLastCrateGrowingEndsTheTurnOnceItHasGrown()
+    {
+        using (var play = Play.AtStage(7))
+        {
+            Play.Put(9, 2, "G14");
+            Play.Put(9, 8, "G14");
+            Play.Quiet();
+            Assert.Equal(1, Play.Match.GetIncreaseBlock());
+            Play.Put(3, 3, "G14"); Play.Put(3, 4, "G14"); Play.Put(2, 5, "G14");
+            play.Do("swap 2 5 D");
+            Assert.True(play.Until(() => play.State == GameState.READY, 10));
+            Assert.Equal(2, Play.Match.GetIncreaseBlock());
+            Assert.False(Play.Shown(Singleton<ObjectPoolManager>.Instance.Spines, "O20_infect"));
+        }
+    }
 }
