@@ -30,7 +30,7 @@ public static class ConsolePlayer
             }
         }
 
-        var player = new ConsolePlayer.Session(scene, level);
+        var player = new LoadedScene(scene, level);
         string line;
         while (!PlayerLoop.QuitRequested && (line = Console.In.ReadLine()) != null)
         {
@@ -45,9 +45,9 @@ public static class ConsolePlayer
     }
 
     /// <summary>One loaded scene and the commands a person gives it.</summary>
-    public class Session
+    public class LoadedScene
     {
-        public Session(string scene, int level = 1)
+        public LoadedScene(string scene, int level = 1)
         {
             PlayerLoop.Reset();
             PlayerLoop.SceneName = scene;

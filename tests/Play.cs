@@ -16,7 +16,7 @@ using Xunit;
 public sealed class Play : IDisposable
 {
     public readonly string Folder;
-    public readonly ConsolePlayer.Session Session;
+    public readonly ConsolePlayer.LoadedScene Loaded;
 
     public Play(string scene = "Main", int level = 1, object prefs = null, int seed = 7, Action<string> before = null)
     {
@@ -30,7 +30,7 @@ public sealed class Play : IDisposable
         before?.Invoke(Folder);
         ResetStatics();
         UnityEngine.Random.InitState(seed);
-        Session = new ConsolePlayer.Session(scene, level);
+        Loaded = new ConsolePlayer.LoadedScene(scene, level);
     }
 
     /// <summary>A player who has seen the prologue, on the world map, with the given stage unlocked.</summary>
@@ -58,7 +58,7 @@ public sealed class Play : IDisposable
     public Play Do(params string[] commands)
     {
         foreach (string command in commands)
-            Session.Run(command);
+            Loaded.Run(command);
         return this;
     }
 
@@ -74,7 +74,7 @@ public sealed class Play : IDisposable
         return condition();
     }
 
-    public string Screen { get { return ConsolePlayer.Session.Look(); } }
+    public string Screen { get { return ConsolePlayer.LoadedScene.Look(); } }
 
     public GameState State { get { return Singleton<GameManager>.Instance.CurrentGameState; } }
 
