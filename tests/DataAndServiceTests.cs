@@ -84,10 +84,11 @@ public class DataAndServiceTests
     {
         using (var play = Play.OnMap(4, acorns: 77))
         {
-            play.Do("click WorldMapUI.OnOption", "wait 1", "click OptionPopup.OnSave", "wait 1", "click NoticePopup.OnCencel", "wait 1");
+            play.Do("click WorldMapUI.OnOption", "wait 1", "click OptionPopup.OnSave", "wait 2.5", "click NoticePopup.OnCencel", "wait 1");
             UserData.data.Acorn = 1;
             UserData.data.Stage = 1;
-            play.Do("click OptionPopup.OnLoad", "wait 1");
+            play.Do("click OptionPopup.OnLoad", "wait 2");
+            Assert.Null(Play.Popup("LoadingPopup"));
             Assert.Contains("Context: Your game was loaded.", play.Screen);
             Assert.Equal(77, UserData.data.Acorn);
             Assert.Equal(4, UserData.data.Stage);

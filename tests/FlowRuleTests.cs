@@ -132,6 +132,7 @@ public class FlowRuleTests
         using (var play = Play.AtStage(2, more: new Dictionary<string, object> { { "Stage", 5 }, { "TotalStar", 2 } }))
         {
             GameCenter.Login(null);
+            play.Do("wait 1");
             Play.Quiet();
             Singleton<ThreeMatchUI>.Instance.missions.ForEach(m => m.isClear = true);
             Play.MatchInRowFive(play);

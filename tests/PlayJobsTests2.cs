@@ -216,14 +216,15 @@ public class PlayJobsTests2
             {
                 play.Do("click WorldMapUI.OnOption", "wait 1");
                 Assert.Contains("Login: Log in", play.Screen);
-                play.Do("click OptionPopup.OnSFX", "click OptionPopup.OnSpeed", "click OptionPopup.OnLogin", "wait 1");
+                play.Do("click OptionPopup.OnSFX", "click OptionPopup.OnSpeed", "click OptionPopup.OnLogin", "wait 1.5");
                 Assert.Equal(0, play.Prefs("SFX").GetInt32());
                 Assert.Equal(1, play.Prefs("GameSpeed").GetInt32());
                 Assert.True(GameCenter.Authenticated);
                 Assert.Contains("Login: Log out", play.Screen);
 
-                play.Do("click OptionPopup.OnSave", "wait 1");
+                play.Do("click OptionPopup.OnSave", "wait 2");
                 Assert.Contains("Context: Your game was saved.", play.Screen);
+                Assert.Null(Play.Popup("LoadingPopup"));
                 play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnInquire", "click OptionPopup.OnPolicy", "click OptionPopup.OnRepair", "wait 1");
                 Assert.Contains("Context: Your purchases have been restored.", play.Screen);
                 play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnLanguage", "wait 1");

@@ -74,6 +74,7 @@ public class PlayJobsTests3
             Assert.Empty(PlayGamesPlatform.Instance.ScreensShown);
 
             GameCenter.Login(null);
+            play.Do("wait 1");
             play.Do("click GooglePopup.OnAchievement", "click GooglePopup.OnLeaderBoard");
             Assert.Equal(new[] { "achievements", "leaderboard YOUR_LEADERBOARD_ID" }, PlayGamesPlatform.Instance.ScreensShown);
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Google Play Games plug-in (sign-in service): the local player signs in; unlocked
 // achievements and reported scores are kept; saved games are written to and read from a local JSON file
 // (GPGS_SAVED_GAMES_PATH, default savedgames.json in the working folder); the UI calls print that they open.
+// Sign-in and saved-game answers arrive a moment later, as from the service.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,10 +48,15 @@ namespace GooglePlayGames
         public bool authenticated { get { return signedIn; } }
         public string id { get { return signedIn ? "local-player" : string.Empty; } }
 
+        const float Latency = 0.5f;
+
         public void Authenticate(Action<bool> callback)
         {
-            signedIn = true;
-            callback?.Invoke(true);
+            PlayerLoop.After(Latency, () =>
+            {
+                signedIn = true;
+                callback?.Invoke(true);
+            });
         }
 
         public void SignOut()
@@ -172,7 +178,7 @@ namespace GooglePlayGames
                 Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
             {
                 bool ok = Instance.signedIn;
-                callback(ok ? SavedGameRequestStatus.Success : SavedGameRequestStatus.AuthenticationError, ok ? new Metadata { filename = filename } : null);
+                PlayerLoop.After(Latency, () => callback(ok ? SavedGameRequestStatus.Success : SavedGameRequestStatus.AuthenticationError, ok ? new Metadata { filename = filename } : null));
             }
 
             public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
@@ -181,13 +187,13 @@ namespace GooglePlayGames
                 Dictionary<string, string> files = Read();
                 files[((Metadata)metadata).filename] = Encoding.UTF8.GetString(updatedBinaryData);
                 Write(files);
-                callback(SavedGameRequestStatus.Success, metadata);
+                PlayerLoop.After(Latency, () => callback(SavedGameRequestStatus.Success, metadata));
             }
 
             public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
             {
                 Read().TryGetValue(((Metadata)metadata).filename, out string data);
-                completedCallback(SavedGameRequestStatus.Success, Encoding.UTF8.GetBytes(data ?? string.Empty));
+                PlayerLoop.After(Latency, () => completedCallback(SavedGameRequestStatus.Success, Encoding.UTF8.GetBytes(data ?? string.Empty)));
             }
 
             public void Delete(ISavedGameMetadata metadata)

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -61,6 +62,7 @@ namespace UnityEngine
 
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
         static readonly List<Action> nextFrame = new List<Action>();
+        static readonly List<KeyValuePair<float, Action>> later = new List<KeyValuePair<float, Action>>();
         static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>Other stand-ins advance here each frame, after coroutines and Invoke (DOTween, Spine).</summary>
@@ -83,6 +85,12 @@ namespace UnityEngine
         internal static void NextFrame(Action action)
         {
             nextFrame.Add(action);
+        }
+
+        /// <summary>Runs an action after some seconds of unscaled time, as a network service's answer would arrive.</summary>
+        internal static void After(float seconds, Action action)
+        {
+            later.Add(new KeyValuePair<float, Action>(Time.unscaledTime + seconds, action));
         }
 
         internal static MethodInfo FindMessage(Type type, string name, int argc)
@@ -156,6 +164,11 @@ namespace UnityEngine
             }
             Action[] queued = nextFrame.ToArray();
             nextFrame.Clear();
+            foreach (var due in later.Where(p => p.Key <= Time.unscaledTime).ToArray())
+            {
+                later.Remove(due);
+                try { due.Value(); } catch (Exception e) { Debug.LogException(e); }
+            }
             foreach (Action a in queued)
             {
                 try { a(); } catch (Exception e) { Debug.LogException(e); }
@@ -275,6 +288,7 @@ namespace UnityEngine
             GameObject.DestroyAll();
             behaviours.Clear();
             nextFrame.Clear();
+            later.Clear();
             Time.timeScale = 1f;
             Time.time = 0;
             Time.unscaledTime = 0;
