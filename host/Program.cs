@@ -200,7 +200,8 @@ public static class ConsolePlayer
                 .Select(l => $"{l.name}: {l.text.Replace("\n", " / ")}").ToList();
             shown.AddRange(obj.GetComponentsInChildren<UnityEngine.UI.Text>()
                 .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text));
-            text.AppendLine($"[{title}] " + string.Join(" | ", shown));
+            if (shown.Count > 0 || title.StartsWith("popup"))
+                text.AppendLine($"[{title}] " + string.Join(" | ", shown));
         }
 
         static void Stages(StringBuilder text)
