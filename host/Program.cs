@@ -200,7 +200,7 @@ public static class ConsolePlayer
                 .Select(l => $"{l.name}: {l.text.Replace("\n", " / ")}").ToList();
             shown.AddRange(obj.GetComponentsInChildren<UnityEngine.UI.Text>()
                 .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text));
-            if (shown.Count > 0 || title.StartsWith("popup"))
+            if (shown.Count > 0 || title.StartsWith("popup") || title.StartsWith("ui"))
                 text.AppendLine($"[{title}] " + string.Join(" | ", shown));
         }
 
