@@ -69,14 +69,8 @@ namespace UnityEngine
 
         internal static void DestroyAll()
         {
-            foreach (GameObject go in new List<GameObject>(roots))
-                go.destroyed = true;
-            foreach (GameObject go in AllObjects())
-            {
-                go.destroyed = true;
-                foreach (Component c in go.components)
-                    c.destroyed = true;
-            }
+            foreach (GameObject go in roots)
+                go.MarkDestroyed();
             roots.Clear();
         }
 
@@ -114,22 +108,6 @@ namespace UnityEngine
                 foreach (Component c in components.ToArray())
                     if (c is Behaviour b) b.BecameInactive();
             }
-        }
-
-        // Called once a new object (or clone) is in place: active ones wake up.
-        internal void Activated()
-        {
-            wasActive = false;
-            foreach (Transform child in transformValue.children)
-                child.gameObject.MarkInactive();
-            RefreshActive();
-        }
-
-        void MarkInactive()
-        {
-            wasActive = false;
-            foreach (Transform child in transformValue.children)
-                child.gameObject.MarkInactive();
         }
 
         internal bool WasActive { get { return wasActive; } }
@@ -193,26 +171,24 @@ namespace UnityEngine
                 activeSelfValue = false;
                 RefreshActive();
             }
-            foreach (GameObject go in new List<GameObject>(SelfAndDescendants()))
-            {
-                go.destroyed = true;
-                foreach (Component c in go.components)
-                    c.destroyed = true;
-            }
+            MarkDestroyed();
             if (transformValue.parent != null)
                 transformValue.parent.children.Remove(transformValue);
             RemoveRoot(this);
         }
 
-        IEnumerable<GameObject> SelfAndDescendants()
+        // This object, its components and everything below it compare equal to null from now on.
+        void MarkDestroyed()
         {
-            yield return this;
+            destroyed = true;
+            foreach (Component c in components)
+                c.destroyed = true;
             foreach (Transform child in transformValue.children)
-                foreach (GameObject go in child.gameObject.SelfAndDescendants())
-                    yield return go;
+                child.gameObject.MarkDestroyed();
         }
 
-        // Copies this hierarchy (objects and empty components); the caller fills in component fields.
+        // Copies this hierarchy (objects and empty components, none of them awake yet); the caller fills in
+        // component fields, then wakes the copy with RefreshActive.
         internal GameObject CloneTree(Dictionary<object, object> map)
         {
             var copy = new GameObject(name);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -75,6 +76,16 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
+            return ActiveComponents<T>().FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return ActiveComponents<T>().ToArray();
+        }
+
+        static IEnumerable<T> ActiveComponents<T>() where T : Object
+        {
             foreach (GameObject go in GameObject.AllObjects())
             {
                 if (!go.activeInHierarchy)
@@ -82,26 +93,9 @@ namespace UnityEngine
                 foreach (Component c in go.components)
                 {
                     if (c is T found && Alive(c))
-                        return found;
+                        yield return found;
                 }
             }
-            return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var found = new List<T>();
-            foreach (GameObject go in GameObject.AllObjects())
-            {
-                if (!go.activeInHierarchy)
-                    continue;
-                foreach (Component c in go.components)
-                {
-                    if (c is T t && Alive(c))
-                        found.Add(t);
-                }
-            }
-            return found.ToArray();
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -127,7 +121,7 @@ namespace UnityEngine
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localRotation = source.transform.localRotation;
             copy.transform.localScale = source.transform.localScale;
-            copy.Activated();
+            copy.RefreshActive();
             return (T)map[original];
         }
 

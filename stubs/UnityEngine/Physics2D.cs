@@ -32,16 +32,10 @@ namespace UnityEngine
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
             Collider2D best = null;
-            foreach (GameObject go in GameObject.AllObjects())
+            foreach (Collider2D col in Object.FindObjectsOfType<Collider2D>())
             {
-                if (!go.activeInHierarchy)
-                    continue;
-                foreach (Component c in go.components)
-                {
-                    if (c is Collider2D col && col.enabled && col.Contains(origin)
-                        && (best == null || col.transform.position.z <= best.transform.position.z))
-                        best = col;
-                }
+                if (col.enabled && col.Contains(origin) && (best == null || col.transform.position.z <= best.transform.position.z))
+                    best = col;
             }
             return new RaycastHit2D { collider = best };
         }

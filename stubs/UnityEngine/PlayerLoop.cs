@@ -164,10 +164,13 @@ namespace UnityEngine
             }
             Action[] queued = nextFrame.ToArray();
             nextFrame.Clear();
-            foreach (var due in later.Where(p => p.Key <= Time.unscaledTime).ToArray())
+            if (later.Count > 0)
             {
-                later.Remove(due);
-                try { due.Value(); } catch (Exception e) { Debug.LogException(e); }
+                foreach (var due in later.Where(p => p.Key <= Time.unscaledTime).ToArray())
+                {
+                    later.Remove(due);
+                    try { due.Value(); } catch (Exception e) { Debug.LogException(e); }
+                }
             }
             foreach (Action a in queued)
             {
