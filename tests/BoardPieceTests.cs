@@ -8,8 +8,7 @@ public class BoardPieceTests
     // Matches three gems of colour 4 in a row, the third swapped in from the cell above.
     static void MatchRow(Play play, int row, int firstCol)
     {
-        Play.Put(row, firstCol, "G14"); Play.Put(row, firstCol + 1, "G14"); Play.Put(row - 1, firstCol + 2, "G14"); Play.Put(row, firstCol + 2, "G11");
-        play.Do($"swap {row - 1} {firstCol + 2} D");
+        Play.MatchInRow(play, row, firstCol);
         Assert.True(play.Until(() => play.State == GameState.READY || play.State == GameState.BONUSTIME, 15), play.Screen);
     }
 
@@ -95,8 +94,7 @@ public class BoardPieceTests
         {
             Play.Quiet();
             Assert.Equal(2, Play.Match.GetGoldTile(true));
-            Play.Put(5, 5, "G14"); Play.Put(5, 6, "G14"); Play.Put(4, 7, "G14"); Play.Put(5, 7, "G11");
-            play.Do("swap 4 7 D");
+            Play.MatchInRow(play, 5, 5);
             Assert.True(play.Until(() => play.State == GameState.READY, 15));
             Assert.Equal(4, Play.Match.GetGoldTile(true));
             Assert.Contains("Count: 4 / 25", play.Screen);

@@ -47,7 +47,7 @@ public class FlowRuleTests
             {
                 Play.Quiet();
                 GameData.score = steps[star] - 10;
-                Play.MatchInRowFive(play);
+                Play.MatchInRow(play);
                 Assert.True(play.Until(() => play.State == GameState.READY, 10));
                 Assert.True(GameData.star >= star);
                 Assert.True(Play.Find<ThreeMatchUI>().transform.Find("Top/Star" + star + "/Fill").gameObject.activeSelf);
@@ -68,7 +68,7 @@ public class FlowRuleTests
             {
                 Play.Quiet();
                 GameData.move = 1;
-                Play.MatchInRowFive(play);
+                Play.MatchInRow(play);
                 Assert.True(play.Until(() => Play.Popup("ContinuePopup") != null, 10));
                 play.Do("wait 1", "click ContinuePopup.BuyContinue", "wait 1");
                 if (acorns > 0)
@@ -135,7 +135,7 @@ public class FlowRuleTests
             play.Do("wait 1");
             Play.Quiet();
             Singleton<ThreeMatchUI>.Instance.missions.ForEach(m => m.isClear = true);
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => Play.Popup("InGameDiaryPopup") != null, 30));
             Assert.Contains("DiaryText: " + PARSINGDATA.FINDTEXT(301), play.Screen);
             Assert.Equal(1, play.Prefs("Diary1").GetInt32());

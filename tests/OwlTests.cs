@@ -12,7 +12,7 @@ public class OwlTests
     {
         Play.Quiet();
         GameData.continued = 1;
-        Play.MatchInRowFive(play, row);
+        Play.MatchInRow(play, row);
         Assert.True(play.Until(() => Owl.owlEnable && play.State == GameState.READY, 15));
     }
 
@@ -44,7 +44,7 @@ public class OwlTests
             Summon(play);
             Owl.owlMission.move = 1;
             Play.Quiet();
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => !Owl.owlEnable && play.State == GameState.READY, 15));
             Assert.False(Owl.owlClear);
         }

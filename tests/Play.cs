@@ -139,11 +139,11 @@ public sealed class Play : IDisposable
                 Put(r, c, "G1" + ((r % 2) * 2 + c % 2));
     }
 
-    /// <summary>Makes a match of three gems of colour 4 in a row (5 unless told), columns 3 to 5, by swapping the third down.</summary>
-    public static void MatchInRowFive(Play play, int row = 5)
+    /// <summary>Makes a match of three gems of colour 4 in a row (5 unless told) from firstCol (3 unless told), by swapping the third down.</summary>
+    public static void MatchInRow(Play play, int row = 5, int firstCol = 3)
     {
-        Put(row, 3, "G14"); Put(row, 4, "G14"); Put(row - 1, 5, "G14"); Put(row, 5, "G11");
-        play.Do($"swap {row - 1} 5 D");
+        Put(row, firstCol, "G14"); Put(row, firstCol + 1, "G14"); Put(row - 1, firstCol + 2, "G14"); Put(row, firstCol + 2, "G11");
+        play.Do($"swap {row - 1} {firstCol + 2} D");
     }
 
     public const string RemoteConfig = "{\"STAGE_REWARD\":\"40\",\"ADS_REWARD\":\"150\",\"CONTINUE_GOLD\":\"90\",\"BALLOON_TIME\":\"4\",\"BALLOON_PLAY\":\"2\","

@@ -156,8 +156,7 @@ public class PlayJobsTests
         {
             Play.Quiet(1, 8);
             Assert.Equal("O11", Play.Code(7, 1));
-            Play.Put(6, 1, "G14"); Play.Put(6, 2, "G14"); Play.Put(5, 3, "G14"); Play.Put(6, 3, "G11");
-            play.Do("swap 5 3 D");
+            Play.MatchInRow(play, 6, 1);
             Assert.True(play.Until(() => play.State == GameState.READY, 10));
             Assert.Equal("O10", Play.Code(7, 1));
             Assert.Contains("Count: 0 / 4", play.Screen);
@@ -171,8 +170,7 @@ public class PlayJobsTests
         using (var play = Play.AtStage(10))
         {
             Play.Quiet(1, 8);
-            Play.Put(7, 4, "G14"); Play.Put(7, 5, "G14"); Play.Put(6, 6, "G14"); Play.Put(7, 6, "G11");
-            play.Do("swap 6 6 D");
+            Play.MatchInRow(play, 7, 4);
             Assert.True(play.Until(() => Singleton<GameManager>.Instance.CurrentMapOrder == 1, 10));
             Assert.Contains("Count: 3 / 6", play.Screen);
             Assert.True(play.Until(() => play.State == GameState.READY, 10));

@@ -35,7 +35,7 @@ public class PlayJobsTests2
         {
             Play.Quiet();
             GameData.score = 590;
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => play.State == GameState.BONUSTIME, 5));
             Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 30));
             play.Do("tap 1 1", "wait 2");
@@ -62,14 +62,14 @@ public class PlayJobsTests2
         {
             Play.Quiet();
             GameData.move = 6;
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => Play.Shown(Singleton<ObjectPoolManager>.Instance.UI, "Warning"), 5));
             Assert.Contains("Only 5 moves left!", play.Screen);
             Assert.True(play.Until(() => play.State == GameState.READY, 5));
 
             Play.Quiet();
             GameData.move = 1;
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => Play.Popup("ContinuePopup") != null, 10));
             Assert.Contains("MoveText: Moves +5", play.Screen);
 
@@ -113,7 +113,7 @@ public class PlayJobsTests2
         {
             Play.Quiet();
             GameData.continued = 1;
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => play.State == GameState.TUTORIAL, 10));
             OwlEvent owl = Singleton<ThreeMatchUI>.Instance.owl;
             Assert.True(owl.owlEnable);

@@ -141,7 +141,7 @@ public class PlayJobsTests3
             play.Do("click TutorialUI.SkipTutorial");
             Play.Quiet();
             GameData.score = 590;
-            Play.MatchInRowFive(play);
+            Play.MatchInRow(play);
             Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 30));
             Assert.False(File.Exists(Path.Combine(play.Folder, "prefs.json")) && File.ReadAllText(Path.Combine(play.Folder, "prefs.json")).Contains("\"Stage\""));
         }

@@ -19,21 +19,9 @@ public partial class MatchManager : Singleton<MatchManager>
 
         matching.Add(block.Parent);
 
-        for (int i = 1; i <= l; i++)
+        if (AddMatchingLine(block, 0, -1, l, matching) && AddMatchingLine(block, 0, 1, r, matching) && AddMatchingLine(block, -1, 0, u, matching))
         {
-            if (!AddMatchingGem(block, block.Parent.X, block.Parent.Y - i, matching)) return matching;
-        }
-        for (int i = 1; i <= r; i++)
-        {
-            if (!AddMatchingGem(block, block.Parent.X, block.Parent.Y + i, matching)) return matching;
-        }
-        for (int i = 1; i <= u; i++)
-        {
-            if (!AddMatchingGem(block, block.Parent.X - i, block.Parent.Y, matching)) return matching;
-        }
-        for (int i = 1; i <= d; i++)
-        {
-            if (!AddMatchingGem(block, block.Parent.X + i, block.Parent.Y, matching)) return matching;
+            AddMatchingLine(block, 1, 0, d, matching);
         }
 
         return matching;
@@ -98,11 +86,21 @@ public partial class MatchManager : Singleton<MatchManager>
         return true;
     }
 
+    // 한 방향으로 count 칸까지 같은 색 잼을 더한다 (중간에 끊기면 false)
+    bool AddMatchingLine(Block block, int dx, int dy, int count, List<MapTile> matching)
+    {
+        for (int i = 1; i <= count; i++)
+        {
+            if (!AddMatchingGem(block, block.Parent.X + dx * i, block.Parent.Y + dy * i, matching)) return false;
+        }
+        return true;
+    }
+
     // 한 방향으로 같은 색 잼이 이어진 칸들
     List<MapTile> GetMatchingLine(Block block, int dx, int dy)
     {
         List<MapTile> line = new List<MapTile>();
-        for (int i = 1; AddMatchingGem(block, block.Parent.X + dx * i, block.Parent.Y + dy * i, line); i++) { }
+        AddMatchingLine(block, dx, dy, int.MaxValue, line);
         return line;
     }
 

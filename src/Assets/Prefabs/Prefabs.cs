@@ -98,9 +98,9 @@ public static class Prefabs
         // 중력 화살표
         for (int d = 1; d <= 4; d++)
         {
-            list.Add(Pool(Gravity($"D0{d}"), 10));
+            list.Add(Pool(SpriteObject($"D0{d}"), 10));
         }
-        list.Add(Pool(Gravity("Cloud_Tornado_Uprising"), 3));
+        list.Add(Pool(SpriteObject("Cloud_Tornado_Uprising"), 3));
         pools[ObjectPoolType.GRAVITYS] = Take(list);
 
         // UI
@@ -141,25 +141,23 @@ public static class Prefabs
         return result;
     }
 
-    static SpriteRenderer Renderer(GameObject obj)
+    // 빈 스프라이트를 그리는 오브젝트
+    static GameObject SpriteObject(string code)
     {
-        SpriteRenderer renderer = obj.AddComponent<SpriteRenderer>();
-        renderer.sprite = blank;
-        return renderer;
+        GameObject obj = Obj(code, holder);
+        obj.AddComponent<SpriteRenderer>().sprite = blank;
+        return obj;
     }
 
     static MapTile MapTile(string code)
     {
-        GameObject obj = Obj(code, holder);
-        Renderer(obj);
-        return obj.AddComponent<MapTile>();
+        return SpriteObject(code).AddComponent<MapTile>();
     }
 
     // 블럭만 보드의 콜라이더를 가진다 (한 칸 크기)
     static Block Block(string code, BlockType type, GemColor color)
     {
-        GameObject obj = Obj(code, holder);
-        Renderer(obj);
+        GameObject obj = SpriteObject(code);
         obj.AddComponent<BoxCollider2D>().size = new Vector2(Constants.BLOCK_WIDTH, Constants.BLOCK_HEIGHT);
         Block block = obj.AddComponent<Block>();
         block.BlockType = type;
@@ -169,8 +167,7 @@ public static class Prefabs
 
     static Tile Tile(string code, TileType type)
     {
-        GameObject obj = Obj(code, holder);
-        Renderer(obj);
+        GameObject obj = SpriteObject(code);
         Tile tile = obj.AddComponent<Tile>();
         tile.TileType = type;
         return tile;
@@ -178,18 +175,10 @@ public static class Prefabs
 
     static Lock Lock(string code, LockType type)
     {
-        GameObject obj = Obj(code, holder);
-        Renderer(obj);
+        GameObject obj = SpriteObject(code);
         Lock lockObj = obj.AddComponent<Lock>();
         lockObj.LockType = type;
         return lockObj;
-    }
-
-    static GameObject Gravity(string code)
-    {
-        GameObject obj = Obj(code, holder);
-        Renderer(obj);
-        return obj;
     }
 
     static Effect SpineEffect(string name, SkeletonDataAsset data, string animation)
@@ -197,11 +186,7 @@ public static class Prefabs
         GameObject obj = Obj(name, holder);
         Effect effect = obj.AddComponent<Effect>();
         effect.particleList = new List<ParticleSystem>();
-        SkeletonAnimation spine = obj.AddComponent<SkeletonAnimation>();
-        spine.skeletonDataAsset = data;
-        spine.AnimationName = animation;
-        obj.AddComponent<MeshRenderer>();
-        Set(effect, "spineAnimation", spine);
+        Set(effect, "spineAnimation", AddSpine(obj, animation, data));
         return effect;
     }
 

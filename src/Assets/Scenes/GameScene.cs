@@ -234,10 +234,7 @@ public static class GameScene
     static OwlEvent BuildOwl(GameObject parent)
     {
         GameObject obj = Obj("Owl", parent, new Vector3(-300f, 350f, 0f), false);
-        SkeletonAnimation spine = obj.AddComponent<SkeletonAnimation>();
-        spine.skeletonDataAsset = owlData;
-        spine.AnimationName = "idle";
-        obj.AddComponent<MeshRenderer>();
+        SkeletonAnimation spine = AddSpine(obj, "idle", owlData);
         OwlEvent owl = obj.AddComponent<OwlEvent>();
         Set(owl, "spine", spine);
 

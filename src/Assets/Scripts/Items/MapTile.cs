@@ -155,6 +155,12 @@ public class MapTile : MonoBehaviour
             return;
         }
 
+        RemoveBlock();
+    }
+
+    /// <summary> 블럭을 터뜨리고 풀로 돌려보낸다 </summary>
+    void RemoveBlock()
+    {
         BreakAnimation();
         Block.Parent = null;
         Singleton<ObjectPoolManager>.Instance.Blocks.Return(Block.gameObject);
@@ -200,10 +206,7 @@ public class MapTile : MonoBehaviour
             Singleton<MatchManager>.Instance.increaseCheck = true;
         }
 
-        BreakAnimation();
-        Block.Parent = null;
-        Singleton<ObjectPoolManager>.Instance.Blocks.Return(Block.gameObject);
-        Block = null;
+        RemoveBlock();
 
         if (strength > 0)
         {
