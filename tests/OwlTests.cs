@@ -17,7 +17,7 @@ public class OwlTests
     }
 
     // Makes a match with gems that count for the owl's last needed piece.
-    static void Fulfil(Play play, int row = 5)
+    static void Fulfil(Play play, int row = 5, bool settle = true)
     {
         Owl.owlMission.count = 1;
         int colour = Owl.owlMission.subType == EventSubType.COMBO ? 4 : int.Parse(Owl.owlMission.code.Substring(2, 1));
@@ -25,7 +25,8 @@ public class OwlTests
         Play.Put(row, 3, (Owl.owlMission.subType == EventSubType.LINE ? "G2" : "G1") + colour);
         Play.Put(row, 4, "G1" + colour); Play.Put(row - 1, 5, "G1" + colour);
         play.Do($"swap {row - 1} 5 D");
-        Assert.True(play.Until(() => !Owl.owlEnable && play.State == GameState.READY, 25), play.State + play.Screen);
+        if (settle)
+            Assert.True(play.Until(() => !Owl.owlEnable && play.State == GameState.READY, 25), play.State + play.Screen);
     }
 
     [Fact]
@@ -86,6 +87,20 @@ public class OwlTests
             Fulfil(play);
             string boxes = string.Join(",", new[] { Play.Cell(8, 3), Play.Cell(8, 7) }.Select(t => t.Lock == null ? "open" : t.Lock.Code).OrderBy(c => c));
             Assert.True(boxes == "L21,open" || boxes == "L21,L21", boxes);
+        }
+    }
+
+    [Fact]
+    public void OwlBurstThatMeetsTheMissionLeadsToTheResultAndSavesTheStage()
+    {
+        using (var play = Play.AtStage(4))
+        {
+            Summon(play, 8);
+            Assert.Equal(EventEffectType.CLEAR_JEWEL, Owl.owlMission.eventType);
+            // the owl bursts the gems on all nine stones: its drop still runs when it has flown out
+            Fulfil(play, 8, false);
+            Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 30), play.State + play.Screen);
+            Assert.Equal(5, play.Prefs("Stage").GetInt32());
         }
     }
 }

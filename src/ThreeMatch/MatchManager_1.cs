@@ -127,7 +127,7 @@ public partial class MatchManager : Singleton<MatchManager>
                 else SetCurrentState(GameState.MAP_MOVING);
             }
         }
-        else
+        else if (!isDropBlock)
         {
             StartCoroutine(DropBlock());
         }

@@ -10,8 +10,11 @@ using DG.Tweening;
  * ************************************/
 public partial class MatchManager : Singleton<MatchManager>
 {
+    bool isDropBlock; // 블록이 떨어지는 중
+
     public IEnumerator DropBlock()
     {
+        isDropBlock = true;
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
@@ -54,6 +57,7 @@ public partial class MatchManager : Singleton<MatchManager>
             if (EndMatchingCheck())
             {
                 yield return new WaitForEndOfFrame();
+                isDropBlock = false;
                 EndMatchingProcess(false);
                 break;
             }
