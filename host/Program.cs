@@ -73,7 +73,7 @@ public static class ConsolePlayer
                     default: Console.WriteLine("unknown command: " + words[0]); break;
                 }
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidCastException)
             {
                 Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
             }

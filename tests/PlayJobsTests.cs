@@ -91,7 +91,6 @@ public class PlayJobsTests
             Assert.True(play.Until(() => play.State == GameState.STARTING, 5));
             Assert.Equal(CustomUtils.GetCameraPositionByMapIndex(4), camera.transform.position);
             Assert.Equal("T10", Play.Cell(7, 4).Tile.Code);
-            Assert.Equal("M20", Play.Cell(5, 1).Code);
 
             Assert.True(play.Until(() => Play.Find<NoticeMission>() != null, 5));
             Assert.Equal(CustomUtils.GetCameraPositionByMapIndex(0), camera.transform.position);

@@ -225,6 +225,10 @@ public class PlayJobsTests2
                 play.Do("click OptionPopup.OnSave", "wait 2");
                 Assert.Contains("Context: Your game was saved.", play.Screen);
                 Assert.Null(Play.Popup("LoadingPopup"));
+                play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnLoad", "wait 2");
+                Assert.Contains("Context: Your game was loaded.", play.Screen);
+                play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnSave", "wait 2");
+                Assert.Contains("Context: Your game was saved.", play.Screen);
                 play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnInquire", "click OptionPopup.OnPolicy", "click OptionPopup.OnRepair", "wait 1");
                 Assert.Contains("Context: Your purchases have been restored.", play.Screen);
                 play.Do("click NoticePopup.OnCencel", "wait 1", "click OptionPopup.OnLanguage", "wait 1");

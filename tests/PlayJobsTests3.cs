@@ -128,6 +128,13 @@ public class PlayJobsTests3
             int moves = GameData.move;
             play.Do("wait 3");
             Assert.Equal(moves, GameData.move);
+
+            // on to the clear: the story told at the result is left out in auto play
+            play.Do("click MatchManager.StartAuto");
+            Assert.True(play.Until(() => Play.Popup("InGameDiaryPopup") != null, 120));
+            play.Do("wait 1", "click InGameDiaryPopup.OnCencel");
+            Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 5));
+            Assert.Equal(3, play.Prefs("Stage").GetInt32());
         }
     }
 

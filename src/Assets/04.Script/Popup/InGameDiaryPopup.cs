@@ -58,7 +58,7 @@ public class InGameDiaryPopup : PopupInit
                 if (Singleton<GameManager>.Instance.CurrentSceneState == SceneState.THREEMATCH)
                 {
                     if(PARSINGDATA.STAGE_DATA.STAGE_DATA[GameData.stage - 1].STORY_ID > 0 &&
-                        PARSINGDATA.STAGE_DATA.STAGE_DATA[GameData.stage - 1].STORY_START == "RESULT" )
+                        PARSINGDATA.STAGE_DATA.STAGE_DATA[GameData.stage - 1].STORY_START == "RESULT" && !Singleton<GameManager>.Instance.Auto)
                         TutorialUI.Instance.StartTutorial(true, PARSINGDATA.STAGE_DATA.STAGE_DATA[GameData.stage - 1].STORY_ID);
                     else
                         Singleton<MatchManager>.Instance.SetCurrentState(GameState.CLEARED);

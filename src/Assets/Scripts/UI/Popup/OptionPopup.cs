@@ -126,6 +126,7 @@ public class OptionPopup : PopupInit
         {
             GameCenter.Logout();
             m_LoginLabel.text = PARSINGDATA.FINDTEXT((int)LOCALIZE_CODE.NOT_LOGIN_LOCALIZE_CODE);
+            isLoad = false;
         }
     }
 
@@ -247,7 +248,7 @@ public class OptionPopup : PopupInit
                             WorldMapUI.Instance.InitDailyButton();
                             WorldMapUI.Instance.DeleteNoAdsButton();
 
-                            Singleton<IAPManager>.Instance.Restore();
+                            Singleton<IAPManager>.Instance.Restore(false);
                         }
                         isLoad = false;
                     });
@@ -296,7 +297,7 @@ public class OptionPopup : PopupInit
                     WorldMapUI.Instance.InitDailyButton();
                     WorldMapUI.Instance.DeleteNoAdsButton();
 
-                    Singleton<IAPManager>.Instance.Restore();
+                    Singleton<IAPManager>.Instance.Restore(false);
                 }
                 isLoad = false;
             });

@@ -373,7 +373,7 @@ public partial class MatchManager : Singleton<MatchManager> {
                     (PopupManager.Instance.Show("InGameDiaryPopup") as InGameDiaryPopup).Init();
                 }
                 else {
-                    if (PARSINGDATA.STAGE_DATA.STAGE_DATA[stage].STORY_ID > 0 && PARSINGDATA.STAGE_DATA.STAGE_DATA[stage].STORY_START == "RESULT") {
+                    if (PARSINGDATA.STAGE_DATA.STAGE_DATA[stage].STORY_ID > 0 && PARSINGDATA.STAGE_DATA.STAGE_DATA[stage].STORY_START == "RESULT" && !Singleton<GameManager>.Instance.Auto) {
                         TutorialUI.Instance.StartTutorial(true, PARSINGDATA.STAGE_DATA.STAGE_DATA[stage].STORY_ID);
                     }
                     else {
