@@ -253,10 +253,10 @@ public class PlayJobsTests2
         {
             play.Do("click WorldMapUI.OnOption", "wait 1", "click OptionPopup.OnLanguage", "wait 1");
             Assert.Contains("Heading: Options", play.Screen);
-            play.Do("click LanguagePopup.OnLanguageChange 1", "wait 1");
-            Assert.Contains("Heading: 설정", play.Screen);
-            Assert.Contains("Heading: 언어", play.Screen);
-            Assert.Equal("Korean", play.Prefs("Localize").GetString());
+            play.Do("click LanguagePopup.OnLanguageChange 9", "wait 1");
+            Assert.Contains("Heading: Настройки", play.Screen);
+            Assert.Contains("Heading: Язык", play.Screen);
+            Assert.Equal("Russian", play.Prefs("Localize").GetString());
         }
     }
 }
