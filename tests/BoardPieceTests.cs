@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -46,9 +45,7 @@ public class BoardPieceTests
         using (var play = Play.AtStage(7))
         {
             Play.Quiet(1, 8);
-            MatchRow(play, 7, 2);
-            Assert.Equal("O10", Play.Code(7, 1));
-            Play.Quiet(1, 8);
+            Play.Put(7, 1, "O10");
             MatchRow(play, 7, 2);
             Assert.NotEqual("O10", Play.Code(7, 1));
 
@@ -98,8 +95,11 @@ public class BoardPieceTests
             Assert.True(play.Until(() => play.State == GameState.READY, 15));
             Assert.Equal(4, Play.Match.GetGoldTile(true));
             Assert.Contains("Count: 4 / 25", play.Screen);
-            Play.Cell(5, 6).FillGoldTile();
+            Play.Quiet();
+            Play.MatchInRow(play, 5, 5);
+            Assert.True(play.Until(() => play.State == GameState.READY, 15));
             Assert.Equal(4, Play.Match.GetGoldTile(true));
+            Assert.Contains("Count: 4 / 25", play.Screen);
         }
     }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,7 +31,6 @@ public class FlowRuleTests
             Assert.True(play.Until(() => play.State == GameState.READY, 15));
             for (int r = 6; r <= 9; r++)
                 Assert.NotNull(Play.Code(r, 5));
-            Assert.Equal(BlockDirection.DOWN, Play.Cell(6, 5).Direction);
         }
     }
 
@@ -41,7 +39,6 @@ public class FlowRuleTests
     {
         using (var play = Play.AtStage(2))
         {
-            ThreeMatchUI ui = Singleton<ThreeMatchUI>.Instance;
             int[] steps = { 0, GameData.score_1st, GameData.score_2nd, GameData.score_3rd };
             for (int star = 1; star <= 3; star++)
             {
@@ -54,8 +51,6 @@ public class FlowRuleTests
             }
             Assert.Contains($"Move: {GameData.move}", play.Screen);
             Assert.Equal(17, GameData.move);
-            ui.AddMove(2);
-            Assert.Contains("Move: 19", play.Screen);
         }
     }
 

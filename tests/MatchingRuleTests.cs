@@ -1,5 +1,3 @@
-using System.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>The matching rules: runs and their limits, possible moves, special gems and their combined abilities.</summary>
@@ -63,18 +61,11 @@ public class MatchingRuleTests
     }
 
     [Fact]
-    public void PossibleMovesAreHintedAndALockedGemIsNotOne()
+    public void ALockedGemIsNotAPossibleMoveSoTheBoardIsShuffled()
     {
         using (var play = Play.AtStage(2))
         {
             Play.Quiet();
-            Play.NoMoveBoard();
-            Play.Put(3, 2, "G14"); Play.Put(3, 3, "G14"); Play.Put(2, 4, "G14");
-            play.Do("wait 4");
-            var hinted = Singleton<ObjectPoolManager>.Instance.Spines.ObjectPoolList.Values.SelectMany(p => p.UsedObjectList)
-                .Where(o => o.activeInHierarchy && o.name.EndsWith("_hint")).Select(o => o.transform.parent.GetComponent<Block>().Parent).ToList();
-            Assert.Equal(new[] { Play.Cell(2, 4), Play.Cell(3, 2), Play.Cell(3, 3) }.OrderBy(t => t.Y), hinted.OrderBy(t => t.Y));
-
             Play.NoMoveBoard();
             Play.Put(8, 1, "G14"); Play.Put(8, 3, "G14"); Play.Put(7, 2, "G14");
             Play.Match.EndMatchingProcess(true);

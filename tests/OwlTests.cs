@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>The owl: how it comes, what its missions count, what each effect does, and how it leaves.</summary>
@@ -84,10 +83,26 @@ public class OwlTests
         {
             Summon(play);
             Assert.Equal(EventEffectType.BREAK_CROWNBOX, Owl.owlMission.eventType);
-            Fulfil(play);
-            string boxes = string.Join(",", new[] { Play.Cell(8, 3), Play.Cell(8, 7) }.Select(t => t.Lock == null ? "open" : t.Lock.Code).OrderBy(c => c));
-            Assert.True(boxes == "L21,open" || boxes == "L21,L21", boxes);
+            Fulfil(play, settle: false);
+            // the boxes as the matches that fulfilled the mission left them, when the owl sets off
+            Assert.True(play.Until(() => Owl.owlFilght, 15));
+            string[] before = Boxes();
+            Assert.True(play.Until(() => !Owl.owlEnable && play.State == GameState.READY, 25));
+            string[] after = Boxes();
+            Assert.True((after[0] == Hit(before[0]) && after[1] == before[1]) || (after[0] == before[0] && after[1] == Hit(before[1])),
+                string.Join(",", before) + " -> " + string.Join(",", after));
         }
+    }
+
+    // The crown boxes at (8,3) and (8,7), and what one hit leaves of a box.
+    static string[] Boxes()
+    {
+        return new[] { Play.Cell(8, 3), Play.Cell(8, 7) }.Select(t => t.Lock == null ? "open" : t.Lock.Code).ToArray();
+    }
+
+    static string Hit(string box)
+    {
+        return box == "L22" ? "L21" : "open";
     }
 
     [Fact]

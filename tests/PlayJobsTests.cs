@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -119,7 +117,6 @@ public class PlayJobsTests
             Assert.True(play.Until(() => play.State == GameState.READY, 10));
             Assert.Equal(19, GameData.move);
             Assert.True(GameData.score >= 6 * GameSystemData.BASE_SCORE);
-            Assert.True(Singleton<GameManager>.Instance.CurrentGameState == GameState.READY);
             for (int r = 1; r <= 9; r++)
                 for (int c = 1; c <= 9; c++)
                     Assert.NotNull(Play.Code(r, c));

@@ -11,16 +11,20 @@ public class PlayJobsTests2
     [Fact]
     public void IdleShowsAHintAndNoPossibleMoveShuffles()
     {
-        using (var play = Play.AtStage(2))
+        using (var play = Play.AtStage(2, acorns: 500))
         {
             play.Do("wait 4");
             Assert.Contains(Singleton<ObjectPoolManager>.Instance.Spines.ObjectPoolList.Values.SelectMany(p => p.UsedObjectList),
                 o => o.activeInHierarchy && o.name.EndsWith("_hint"));
 
+            // the last move is continued on a board with no possible move
             Play.Quiet();
+            GameData.move = 1;
+            Play.MatchInRow(play);
+            Assert.True(play.Until(() => Play.Popup("ContinuePopup") != null, 10));
             Play.NoMoveBoard();
-            Play.Match.EndMatchingProcess(true);
-            Assert.Equal(GameState.SURFFLE, play.State);
+            play.Do("wait 1", "click ContinuePopup.BuyContinue");
+            Assert.True(play.Until(() => play.State == GameState.SURFFLE, 1));
             play.Do("wait 1.1");
             Assert.True(Play.Shown(Singleton<ObjectPoolManager>.Instance.UI, "Suffle"));
             Assert.True(play.Until(() => play.State == GameState.READY, 5));

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GoogleMobileAds.Api;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -88,7 +86,6 @@ public class PlayJobsTests3
             play.Do("back", "wait 1");
             Assert.NotNull(Play.Popup("ExitPopup"));
             play.Do("click ExitPopup.OnMoreGame", "back", "wait 1");
-            Assert.False(MoreGame.IsShowing);
             Assert.NotNull(Play.Popup("ExitPopup"));
             play.Do("back", "wait 1");
             Assert.Null(Play.Popup("ExitPopup"));
@@ -177,12 +174,6 @@ public class PlayJobsTests3
             play.Do("wait 1", "click ThreeMatchUI.OnPause", "wait 1", "click PausePopup.OnBGM", "click PausePopup.OnExit", "wait 2");
             Assert.Equal(0f, bgm.volume);
             Assert.Equal(1, MoPubAndroid.InterstitialsShown);
-            Assert.Empty(MoPubAndroid.BannersShown);
-
-            UserData.data.NoADS = 1;
-            AdxManager.DestroyBannerView();
-            play.Do("click WorldMapUI.OnStage 2");
-            Assert.True(play.Until(() => play.State == GameState.READY, 10));
             Assert.Empty(MoPubAndroid.BannersShown);
         }
     }

@@ -17,13 +17,10 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type = "reward";
-        public double Amount = 1;
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public class BannerView
@@ -45,9 +42,6 @@ namespace GoogleMobileAds.Api
     {
         static RewardBasedVideoAd instance;
         bool loaded;
-
-        /// <summary>How many rewarded videos were shown.</summary>
-        public int ShownCount;
 
         public static RewardBasedVideoAd Instance
         {
@@ -80,11 +74,10 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded)
             {
-                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "not loaded" });
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
                 return;
             }
             loaded = false;
-            ShownCount++;
             Console.WriteLine("[Ads] rewarded video shown");
             PlayerLoop.NextFrame(() =>
             {
@@ -97,7 +90,7 @@ namespace GoogleMobileAds.Api
 
 public class MoPubBase
 {
-    public enum AdPosition { TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight }
+    public enum AdPosition { TopCenter, BottomCenter }
 }
 
 public static class MoPubManager

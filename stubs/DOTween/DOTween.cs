@@ -10,9 +10,9 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InBack, OutBack, InOutBack, OutQuart }
+    public enum Ease { Linear, InBack, OutBack, InOutBack, OutQuart }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart }
 
     public abstract class Tween
     {

@@ -1,5 +1,5 @@
 // Stand-in for the Firebase SDK (App, Analytics, Messaging, Remote Config): dependencies are available;
-// analytics events are recorded and printed; remote-config values come from the local JSON file named by
+// analytics events are printed; remote-config values come from the local JSON file named by
 // the FIREBASE_REMOTE_CONFIG_PATH setting (no file: the fetch fails).
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace Firebase
 {
-    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavilableMissing, UnavailablePermission, UnavailableUpdaterequired, UnavailableUpdating, UnavailableOther }
+    public enum DependencyStatus { Available }
 
     public class FirebaseApp
     {
@@ -26,25 +26,12 @@ namespace Firebase.Analytics
     {
         public string Name { get; private set; }
         public object Value { get; private set; }
-
-        public Parameter(string name, string value) { Name = name; Value = value; }
-        public Parameter(string name, long value) { Name = name; Value = value; }
-        public Parameter(string name, double value) { Name = name; Value = value; }
     }
 
     public static class FirebaseAnalytics
     {
-        /// <summary>Every event logged, as "name param=value".</summary>
-        public static readonly List<string> Logged = new List<string>();
-
-        static FirebaseAnalytics()
-        {
-            UnityEngine.PlayerLoop.Resetting += () => Logged.Clear();
-        }
-
         static void Record(string line)
         {
-            Logged.Add(line);
             Console.WriteLine("[Analytics] " + line);
         }
 
@@ -87,8 +74,6 @@ namespace Firebase.Messaging
 
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
-
-        internal static bool Subscribed { get { return TokenReceived != null && MessageReceived != null; } }
     }
 }
 

@@ -213,9 +213,9 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum Gravity { TOP, BOTTOM, LEFT, RIGHT, CENTER_HORIZONTAL }
+    public enum Gravity { BOTTOM }
 
-    public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
+    public enum DataSource { ReadCacheOrNetwork }
 
     public struct PlayGamesClientConfiguration
     {
@@ -229,9 +229,9 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-    public enum SavedGameRequestStatus { Success = 1, TimeoutError = -1, InternalError = -2, AuthenticationError = -3, BadInputError = -4 }
+    public enum SavedGameRequestStatus { Success = 1, AuthenticationError = -3 }
 
-    public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
+    public enum ConflictResolutionStrategy { UseLongestPlaytime }
 
     public interface ISavedGameMetadata
     {

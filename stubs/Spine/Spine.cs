@@ -181,7 +181,6 @@ namespace Spine
 
     public class Attachment
     {
-        public string Name { get; internal set; }
     }
 
     public class RegionAttachment : Attachment
@@ -197,7 +196,6 @@ namespace Spine
     public class Skeleton
     {
         readonly Dictionary<string, Slot> slots = new Dictionary<string, Slot>();
-        public float R = 1, G = 1, B = 1, A = 1;
 
         public Slot FindSlot(string slotName)
         {
@@ -281,10 +279,6 @@ namespace Spine.Unity
     {
         public static void SetColor(this Skeleton skeleton, Color color)
         {
-            skeleton.R = color.r;
-            skeleton.G = color.g;
-            skeleton.B = color.b;
-            skeleton.A = color.a;
         }
     }
 }
@@ -295,7 +289,7 @@ namespace Spine.Unity.Modules.AttachmentTools
     {
         public static RegionAttachment ToRegionAttachment(this Sprite sprite, Material material)
         {
-            return new RegionAttachment { Name = sprite.name };
+            return new RegionAttachment();
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.AudioClip and AudioSource: a clip has a name and a length; a playing source
 // stays isPlaying for the clip's length of (unscaled) game time, or until stopped; loops play on.
-using System;
 
 namespace UnityEngine
 {

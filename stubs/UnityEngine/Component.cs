@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: lifecycle messages, coroutines and Invoke.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,7 +1,6 @@
 // Stand-in for Unity's player loop and Time: frames of fixed game time, Start/Update, coroutines, Invoke,
 // then the per-frame hooks of other stand-ins (tweens, Spine), then WaitForEndOfFrame. Driven by the host.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

@@ -4,9 +4,9 @@ using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public enum UserScope { Global, FriendsOnly }
+    public enum UserScope { Global }
 
-    public enum TimeScope { Today, Week, AllTime }
+    public enum TimeScope { AllTime }
 
     public interface ILocalUser
     {
