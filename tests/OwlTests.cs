@@ -113,7 +113,7 @@ public class OwlTests
             Summon(play, 8);
             Assert.Equal(EventEffectType.CLEAR_JEWEL, Owl.owlMission.eventType);
             // the owl bursts the gems on all nine stones: its drop still runs when it has flown out
-            Fulfil(play, 8, false);
+            Fulfil(play, 8, settle: false);
             Assert.True(play.Until(() => Play.Popup("ResultPopup") != null, 30), play.State + play.Screen);
             Assert.Equal(5, play.Prefs("Stage").GetInt32());
         }

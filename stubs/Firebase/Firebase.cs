@@ -24,8 +24,6 @@ namespace Firebase.Analytics
 {
     public class Parameter
     {
-        public string Name { get; private set; }
-        public object Value { get; private set; }
     }
 
     public static class FirebaseAnalytics
@@ -42,10 +40,7 @@ namespace Firebase.Analytics
 
         public static void LogEvent(string name, params Parameter[] parameters)
         {
-            var parts = new List<string>();
-            foreach (Parameter p in parameters ?? new Parameter[0])
-                parts.Add(p.Name + "=" + p.Value);
-            Record(name + " " + string.Join(",", parts));
+            Record(name);
         }
 
         public static void SetCurrentScreen(string screenName, string screenClass)
