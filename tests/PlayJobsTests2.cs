@@ -167,7 +167,7 @@ public class PlayJobsTests2
     }
 
     [Fact]
-    public void ItemTutorialWaitsForItsItemAndTheItemIsFreeThere()
+    public void ItemTutorialWaitsForItsItemTheItemIsFreeThereAndAutoPlayGoesOnAfterIt()
     {
         using (var play = Play.OnMap(3))
         {
@@ -183,6 +183,10 @@ public class PlayJobsTests2
             play.Do("tap 5 5");
             Assert.True(play.Until(() => play.State == GameState.READY, 10));
             Assert.Equal(1, UserData.data.SpecialItem1);
+
+            // auto play on the special-gem stage goes on making moves
+            play.Do("click MatchManager.StartAuto");
+            Assert.True(play.Until(() => GameData.move <= 22, 30));
         }
     }
 

@@ -96,10 +96,10 @@ public partial class MatchManager : Singleton<MatchManager>
                             }
                         }
                     }
-                    for (int i = 0; i < deleteList.Count; i++)
-                        _Auto_MatchTileList.Remove(deleteList[i]);
                     return 0;
                 });
+                for (int i = 0; i < deleteList.Count; i++)
+                    _Auto_MatchTileList.Remove(deleteList[i]);
                 break;
             case LevelType.STONE_TILE:
                 for (int i = 0; i < _Auto_MatchTileList.Count; i++)
