@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -26,6 +27,15 @@ public class OwlTests
         play.Do($"swap {row - 1} 5 D");
         if (settle)
             Assert.True(play.Until(() => !Owl.owlEnable && play.State == GameState.READY, 25), play.State + play.Screen);
+    }
+
+    [Fact]
+    public void OwlMissionsAreDrawnByTheirChancesAndANoChanceOneNever()
+    {
+        UnityEngine.Random.InitState(7);
+        int[] drawn = Enumerable.Range(0, 3000).Select(_ => CustomUtils.RandomArray(new List<int> { 0, 50, 50 })).ToArray();
+        Assert.DoesNotContain(0, drawn);
+        Assert.InRange(drawn.Count(i => i == 1), 1350, 1650);
     }
 
     [Fact]

@@ -40,7 +40,12 @@ public class PlayJobsTests
             Assert.Equal(SceneState.TITLE, play.Scene);
             Assert.Equal(1, play.Prefs("Prologue").GetInt32());
 
-            play.Do("click Title.OnStart", "wait 1", "click WorldMapUI.OnOption", "wait 1", "click OptionPopup.OnPrologue", "wait 1");
+            // replayed while the daily reward's sound still plays: the prologue stops it
+            play.Do("click Title.OnStart", "wait 1", "click WorldMapUI.OnDaily");
+            Assert.True(play.Until(() => Play.Popup("RewardPopup") != null, 3));
+            play.Do("click RewardPopup.OnCencel", "click DailyPopup.OnCencel", "click WorldMapUI.OnOption", "wait 0.3", "click OptionPopup.OnPrologue");
+            Assert.DoesNotContain(Play.Find<AudioManager>().gameObject.GetComponents<AudioSource>(), s => s.isPlaying && !s.loop);
+            play.Do("wait 1");
             Assert.Equal(SceneState.PROLOGUE, play.Scene);
             play.Do("click Prologue.Skip", "wait 1");
             Assert.Equal(SceneState.WORLDMAP, play.Scene);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -16,7 +17,10 @@ public class PlayJobsTests3
         {
             play.Do("click WorldMapUI.OnShop", "wait 1");
             Assert.Contains("Acorn: 100 | Plus: 0 | Price: $0.99", play.Screen);
+            // a store not ready at start is started by the item, behind the loading popup
+            typeof(IAPManager).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             play.Do("click ShopItem1.OnClick", "wait 1");
+            Assert.Null(Play.Popup("LoadingPopup"));
             Assert.Equal(new[] { "flowerwitch.gold.1" }, StandInStore.PurchasesAsked);
             Assert.Equal(10, UserData.data.Acorn);
 
@@ -136,13 +140,51 @@ public class PlayJobsTests3
     }
 
     [Fact]
+    public void AutoPlayChoosesAMoveForAnOpenSkillMissionAndSwapsNoLockedGem()
+    {
+        // stage 3: the vertical line gem is done, a move that makes a horizontal one is chosen over one that makes a vertical one
+        using (var play = Play.AtStage(3))
+        {
+            Play.Quiet();
+            Singleton<ThreeMatchUI>.Instance.missions.Find(m => m.code == "GV").isClear = true;
+            Play.Put(1, 3, "G14"); Play.Put(1, 4, "G14"); Play.Put(1, 6, "G14"); Play.Put(2, 5, "G14");
+            Play.Put(5, 8, "G14"); Play.Put(6, 8, "G14"); Play.Put(8, 8, "G14"); Play.Put(7, 9, "G14");
+            play.Do("click MatchManager.StartAuto");
+            Assert.True(play.Until(() => GameData.move < 25, 5));
+            play.Do("click MatchManager.StartAuto");
+            Assert.True(play.Until(() => play.State == GameState.READY, 10));
+            Assert.Contains("G24", Enumerable.Range(0, 81).Select(i => Play.Code(i / 9 + 1, i % 9 + 1)));
+        }
+        // stage 2: a rainbow gem below a chained gem is swapped with its free neighbour
+        using (var play = Play.AtStage(2))
+        {
+            Play.Quiet();
+            Play.Put(7, 2, "G14"); Play.Put(8, 2, "G50"); Play.Put(9, 2, "G13");
+            play.Do("click MatchManager.StartAuto");
+            Assert.True(play.Until(() => GameData.move < 20, 5));
+            play.Do("click MatchManager.StartAuto");
+            Assert.True(play.Until(() => play.State == GameState.READY, 15), play.State + play.Screen);
+            Assert.Equal("G14", Play.Code(7, 2));
+            Assert.NotNull(Play.Cell(7, 2).Lock);
+        }
+    }
+
+    [Fact]
     public void TestScenePlaysOneStageDirectlyAndSavesNoProgress()
     {
-        using (var play = new Play(scene: "Test", level: 1))
+        using (var play = new Play(scene: "Test", level: 1, prefs: new Dictionary<string, object> { { "ITEM1", 0 } }))
         {
+            // the board is built only once every pool, the spine effects' too, is filled
+            Assert.True(play.Until(() => Singleton<ObjectPoolManager>.Instance.IsInitialized, 10));
+            Assert.True(Singleton<ObjectPoolManager>.Instance.Spines.IsInitialized);
             Assert.True(play.Until(() => play.State == GameState.TUTORIAL, 10));
             Assert.Equal(SceneState.THREEMATCH, play.Scene);
             play.Do("click TutorialUI.SkipTutorial");
+
+            // this scene starts no ads: an ad asked for is not ready
+            play.Do("click ITEM1.UseItem", "wait 1", "click BuyItemPopup.OnAds", "wait 1");
+            Assert.Contains("The ad is not ready yet.", play.Screen);
+            play.Do("click NoticePopup.OnCencel", "click BuyItemPopup.OnCencel", "wait 1");
             Play.Quiet();
             GameData.score = 590;
             Play.MatchInRow(play);

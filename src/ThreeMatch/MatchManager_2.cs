@@ -19,9 +19,10 @@ public partial class MatchManager : Singleton<MatchManager>
 
         matching.Add(block.Parent);
 
-        if (AddMatchingLine(block, 0, -1, l, matching) && AddMatchingLine(block, 0, 1, r, matching) && AddMatchingLine(block, -1, 0, u, matching))
+        if (!AddMatchingLine(block, 0, -1, l, matching) || !AddMatchingLine(block, 0, 1, r, matching) || !AddMatchingLine(block, -1, 0, u, matching)
+            || !AddMatchingLine(block, 1, 0, d, matching))
         {
-            AddMatchingLine(block, 1, 0, d, matching);
+            return new List<MapTile>();
         }
 
         return matching;

@@ -251,6 +251,7 @@ public class AudioManager : Singleton<AudioManager>
 
     public void AllStop()
     {
+        SFXStop();
         listAudios.Clear();
         for (int i = 0; i < BGMTracks.Count; i++)
         {

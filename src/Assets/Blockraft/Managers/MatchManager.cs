@@ -274,7 +274,7 @@ public partial class MatchManager : Singleton<MatchManager>
 
         tile.Block.Burst(ref destroyList);
 
-        isGoldTile = UseGoldTile(tile);
+        isGoldTile |= UseGoldTile(tile);
         isGoldTile |= UseGoldTile(GetMapTile(tile.X - 1, tile.Y));
         isGoldTile |= UseGoldTile(GetMapTile(tile.X + 1, tile.Y));
         isGoldTile |= UseGoldTile(GetMapTile(tile.X, tile.Y - 1));

@@ -228,7 +228,7 @@ public partial class MatchManager : Singleton<MatchManager>
             flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX(), GetMapTile(tile.X - i, tile.Y), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
             flag |= BrustAbility(tile.X + i <= (GetCurrentMapPosX() + Constants.ROW - 1), GetMapTile(tile.X + i, tile.Y), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
             flag |= BrustAbility(tile.Y - i >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-            flag |= BrustAbility(tile.Y + i <= (GetCurrentMapPosY() + Constants.COL + 1), GetMapTile(tile.X, tile.Y + i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
+            flag |= BrustAbility(tile.Y + i <= (GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X, tile.Y + i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
 
             if (i >= 1)
             {

@@ -25,7 +25,7 @@ public class ObjectPoolManager : Singleton<ObjectPoolManager>
         yield return new WaitUntil(() => (MapTiles != null && Blocks != null && Tiles != null
                                           && Locks != null && Spines != null && Effects != null && Gravitys != null
                                           && UI != null && Mask != null)
-                                          && (MapTiles.IsInitialized && Blocks.IsInitialized && Tiles.IsInitialized
+                                          && (MapTiles.IsInitialized && Blocks.IsInitialized && Tiles.IsInitialized && Locks.IsInitialized && Spines.IsInitialized
                                           && Effects.IsInitialized && Gravitys.IsInitialized && UI.IsInitialized && Mask.IsInitialized));
 
         IsInitialized = true;

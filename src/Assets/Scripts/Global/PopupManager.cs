@@ -111,7 +111,7 @@ public class PopupManager : MonoBehaviour
 
     public void Hide(string name)
     {
-        var popup = Find(name);
+        var popup = UsedFind(name);
 
         popup.EventAnimation += (() =>
         {

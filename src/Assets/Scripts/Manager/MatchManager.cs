@@ -48,7 +48,7 @@ public partial class MatchManager : Singleton<MatchManager>
                     _Auto_MatchTileList.Remove(deleteList[i]);
                 break;
             case LevelType.SKILL_JEWEL:
-                _Auto_MatchTileList.Sort((a, b) =>
+                _Auto_MatchTileList.ForEach(a =>
                 {
                     for (int i = 0; i < _Auto_MatchTileList.Count && i < ThreeMatchUI.Instance.missions.Count; i++)
                     {
@@ -92,11 +92,10 @@ public partial class MatchManager : Singleton<MatchManager>
                                     continue;
                                 if (a.UseAbility("G5") && ThreeMatchUI.Instance.missions[i].code == "G50")
                                     continue;
-                                deleteList.Add(_Auto_MatchTileList[i]);
+                                deleteList.Add(a);
                             }
                         }
                     }
-                    return 0;
                 });
                 for (int i = 0; i < deleteList.Count; i++)
                     _Auto_MatchTileList.Remove(deleteList[i]);
@@ -256,6 +255,8 @@ public partial class MatchManager : Singleton<MatchManager>
             Block b = GetNeighborBlock(tile, (MapTileDirection)i);
             if (b == null)
                 continue;
+            if (b.Parent.Lock != null)
+                continue;
             if (block.Code == "G50" || b.Code == "G50")
             {
                 if (block.BlockType == BlockType.GEM && b.BlockType == BlockType.GEM)
@@ -267,8 +268,6 @@ public partial class MatchManager : Singleton<MatchManager>
                 }
             }
             if (!IsAbilityGem(b))
-                continue;
-            if (b.Parent.Lock != null)
                 continue;
             MainBlock = block;
             TargetBlock = b;

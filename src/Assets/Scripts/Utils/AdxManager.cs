@@ -226,7 +226,7 @@ public static class AdxManager
 
     public static void ShowRewardVideoAD()
     {
-        if (rewardVideoAD.IsLoaded())
+        if (rewardVideoAD != null && rewardVideoAD.IsLoaded())
         {
             Playing = true;
             Singleton<AudioManager>.Instance.ADMute();

@@ -92,12 +92,12 @@ public static class CustomUtils
         {
             Temp += index[i];
         }
-        RandomPrefabValue = Rand(0, Temp);
+        RandomPrefabValue = Rand(0, Temp - 1);
 
         Temp = 0;
         for (int i = 0; i < index.Length; ++i)
         {
-            if (Temp <= RandomPrefabValue && RandomPrefabValue <= Temp + index[i])
+            if (Temp <= RandomPrefabValue && RandomPrefabValue < Temp + index[i])
             {
                 return i;
             }
@@ -115,12 +115,12 @@ public static class CustomUtils
         {
             Temp += index[i];
         }
-        RandomPrefabValue = Rand(0, Temp);
+        RandomPrefabValue = Rand(0, Temp - 1);
 
         Temp = 0;
         for (int i = 0; i < index.Count; ++i)
         {
-            if (Temp <= RandomPrefabValue && RandomPrefabValue <= Temp + index[i])
+            if (Temp <= RandomPrefabValue && RandomPrefabValue < Temp + index[i])
             {
                 return i;
             }

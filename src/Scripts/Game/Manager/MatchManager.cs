@@ -58,7 +58,7 @@ public partial class MatchManager : Singleton<MatchManager>
             isBrust |= BrustAbility(tile.X - 1 >= GetCurrentMapPosX(), GetMapTile(tile.X - 1, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
             isBrust |= BrustAbility(tile.X + 1 <= GetCurrentMapPosX() + Constants.ROW - 1, GetMapTile(tile.X + 1, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
             isBrust |= BrustAbility(tile.Y - 1 >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
-            isBrust |= BrustAbility(tile.Y + 1 <= GetCurrentMapPosY() + Constants.COL + 1, GetMapTile(tile.X, tile.Y + 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+            isBrust |= BrustAbility(tile.Y + 1 <= GetCurrentMapPosY() + Constants.COL - 1, GetMapTile(tile.X, tile.Y + 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
 
             if (isBrust)
             {
@@ -71,7 +71,7 @@ public partial class MatchManager : Singleton<MatchManager>
             isBrust |= BrustAbility(tile.X - 2 >= GetCurrentMapPosX(), GetMapTile(tile.X - 2, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
             isBrust |= BrustAbility(tile.X + 2 <= GetCurrentMapPosX() + Constants.ROW - 1, GetMapTile(tile.X + 2, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
             isBrust |= BrustAbility(tile.Y - 2 >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - 2), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
-            isBrust |= BrustAbility(tile.Y + 2 <= GetCurrentMapPosY() + Constants.COL + 1, GetMapTile(tile.X, tile.Y + 2), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+            isBrust |= BrustAbility(tile.Y + 2 <= GetCurrentMapPosY() + Constants.COL - 1, GetMapTile(tile.X, tile.Y + 2), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
 
 
             isBrust |= BrustAbility(tile.X - 1 >= GetCurrentMapPosX() && !(tile.Y - 1 < GetCurrentMapPosY()), GetMapTile(tile.X - 1, tile.Y - 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
@@ -147,7 +147,7 @@ public partial class MatchManager : Singleton<MatchManager>
 
         }
 
-        isGoldTile = UseGoldTile(tile);
+        isGoldTile |= UseGoldTile(tile);
         isGoldTile |= UseGoldTile(GetMapTile(tile.X - 1, tile.Y));
         isGoldTile |= UseGoldTile(GetMapTile(tile.X + 1, tile.Y));
         isGoldTile |= UseGoldTile(GetMapTile(tile.X, tile.Y - 1));
@@ -188,7 +188,7 @@ public partial class MatchManager : Singleton<MatchManager>
         isBrust |= BrustAbility(tile.X - 1 >= GetCurrentMapPosX(), GetMapTile(tile.X - 1, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
         isBrust |= BrustAbility(tile.X + 1 <= GetCurrentMapPosX() + Constants.ROW - 1, GetMapTile(tile.X + 1, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
         isBrust |= BrustAbility(tile.Y - 1 >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
-        isBrust |= BrustAbility(tile.Y + 1 <= GetCurrentMapPosY() + Constants.COL + 1, GetMapTile(tile.X, tile.Y + 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+        isBrust |= BrustAbility(tile.Y + 1 <= GetCurrentMapPosY() + Constants.COL - 1, GetMapTile(tile.X, tile.Y + 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
 
         if (isBrust)
         {
@@ -201,7 +201,7 @@ public partial class MatchManager : Singleton<MatchManager>
         isBrust |= BrustAbility(tile.X - 2 >= GetCurrentMapPosX(), GetMapTile(tile.X - 2, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
         isBrust |= BrustAbility(tile.X + 2 <= GetCurrentMapPosX() + Constants.ROW - 1, GetMapTile(tile.X + 2, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
         isBrust |= BrustAbility(tile.Y - 2 >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - 2), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
-        isBrust |= BrustAbility(tile.Y + 2 <= GetCurrentMapPosY() + Constants.COL + 1, GetMapTile(tile.X, tile.Y + 2), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+        isBrust |= BrustAbility(tile.Y + 2 <= GetCurrentMapPosY() + Constants.COL - 1, GetMapTile(tile.X, tile.Y + 2), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
 
 
         isBrust |= BrustAbility(tile.X - 1 >= GetCurrentMapPosX() && !(tile.Y - 1 < GetCurrentMapPosY()), GetMapTile(tile.X - 1, tile.Y - 1), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);

@@ -138,7 +138,7 @@ public partial class MatchManager : Singleton<MatchManager> {
         }
 
         if (jumpTile == null)
-            GetJumpVoidTile(tile, ++count);
+            jumpTile = GetJumpVoidTile(tile, ++count);
         else
             return jumpTile;
 
