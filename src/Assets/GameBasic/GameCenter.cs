@@ -99,7 +99,7 @@ public static class GameCenter {
 		}
 
 		if (!mLeaderboards.ContainsKey(_leaderId)) {
-			mLeaderboards.Add(_leaderId, (long)0);
+			mLeaderboards.Add(_leaderId, 0);
 		}
 
 		if (mLeaderboards[_leaderId] >= _score) {
@@ -281,7 +281,7 @@ public static class GameCenter {
 			return;
 		}
 
-		Social.ReportProgress(_achId, (double)_steps, (bool _success) =>
+		Social.ReportProgress(_achId, _steps, (bool _success) =>
 		{
 			if (_success) {
 				mAchievements[_achId] = _steps;

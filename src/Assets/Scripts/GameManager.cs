@@ -426,7 +426,7 @@ public class GameManager : Singleton<GameManager>
 
         if (isTest)
         {
-            ResultPopup testPopup = (ResultPopup)PopupManager.Instance.Show("ResultPopup").GetComponent<ResultPopup>();
+            ResultPopup testPopup = PopupManager.Instance.Show("ResultPopup").GetComponent<ResultPopup>();
             testPopup.Init(GameData.stage, GameData.score, GameData.star, 0);
             yield break;
         }
@@ -454,7 +454,7 @@ public class GameManager : Singleton<GameManager>
         SaveInt("Acorn", UserData.data.Acorn);
         SaveString(string.Format("Stage{0}", GameData.stage), JsonUtility.ToJson(UserData.data.StageData[GameData.stage - 1]));
 
-        ResultPopup popup = (ResultPopup)PopupManager.Instance.Show("ResultPopup").GetComponent<ResultPopup>();
+        ResultPopup popup = PopupManager.Instance.Show("ResultPopup").GetComponent<ResultPopup>();
         popup.Init(GameData.stage, GameData.score, GameData.star, UserData.data.StageData[GameData.stage - 1].Cleared == 1 ? PARSINGDATA.BALANCE_DATA.FIND("STAGE_REWARD").BALANCE_VALUE : 0);
 
         // 통계 기록

@@ -483,7 +483,7 @@ public partial class MatchManager : Singleton<MatchManager>
             Singleton<CustomStopWatch>.Instance.TimerReset("Gravity", Constants.GRAVITY_VIEW_TIME);
         }
     }
-    void _ShowGravity(List<MapTile> tileList, int array = 0)
+    void _ShowGravity(List<MapTile> tileList, int index = 0)
     {
         if (GetCurrentState() != GameState.READY)
         {
@@ -493,25 +493,25 @@ public partial class MatchManager : Singleton<MatchManager>
         {
             return;
         }
-        if (0 > array)
+        if (0 > index)
         {
             return;
         }
-        if (IsCurrentMapGem(tileList[array]))
+        if (IsCurrentMapGem(tileList[index]))
         {
             GameObject obj = null;
-            if (tileList[array].Direction == BlockDirection.NONE)
+            if (tileList[index].Direction == BlockDirection.NONE)
             {
                 obj = CreateObject(ObjectPoolType.GRAVITYS, "D01");
             }
             else
             {
-                obj = CreateObject(ObjectPoolType.GRAVITYS, $"D0{(int)tileList[array].Direction + 1}");
+                obj = CreateObject(ObjectPoolType.GRAVITYS, $"D0{(int)tileList[index].Direction + 1}");
             }
             SpriteRenderer spr = obj.GetComponent<SpriteRenderer>();
             Sequence seq = DOTween.Sequence();
             obj.transform.DOKill();
-            obj.transform.localPosition = new Vector3(tileList[array].transform.localPosition.x, tileList[array].transform.localPosition.y, -12f);
+            obj.transform.localPosition = new Vector3(tileList[index].transform.localPosition.x, tileList[index].transform.localPosition.y, -12f);
             obj.transform.localScale = Vector3.zero;
             spr.color = new Color32(255, 255, 255, 0);
             seq.Append(obj.transform.DOScale(0.8f, 0.2f).SetEase(Ease.OutBack));
@@ -520,7 +520,7 @@ public partial class MatchManager : Singleton<MatchManager>
             seq.Join(obj.transform.DOScale(0f, 0.2f).SetEase(Ease.InBack));
             seq.InsertCallback(0.1f, () =>
              {
-                 _ShowGravity(tileList, --array);
+                 _ShowGravity(tileList, --index);
              });
             seq.OnComplete(() =>
             {
@@ -530,7 +530,7 @@ public partial class MatchManager : Singleton<MatchManager>
         }
         else
         {
-            _ShowGravity(tileList, --array);
+            _ShowGravity(tileList, --index);
         }
     }
     bool UseGravityCheck()

@@ -170,12 +170,12 @@ public partial class MatchManager : Singleton<MatchManager>
 
     IEnumerator ShowGravity(List<MapTile> tileList)
     {
-        var array = 0;
+        var index = 0;
         for (int i = 1; i <= 5; i++)
         {
             if (tileList.Exists(x => x.RelativeY == i))
             {
-                int tmp = array;
+                int tmp = index;
                 tileList.FindAll(x => x.RelativeY == i).ForEach(tile =>
                 {
                     var spr = CreateObject<SpriteRenderer>(ObjectPoolType.GRAVITYS, "Cloud_Tornado_Uprising", true, GetTilePos(tile) + Vector3.back * 3f);
@@ -184,7 +184,7 @@ public partial class MatchManager : Singleton<MatchManager>
                                      
                     var seq = spr.MakeMotionVectorSequence(Vector3.up * ((64f + (64f * 0.25f * tmp)) / 2), 0.3f);
                     seq.Join(DOTween.To(() => spr.color, color => spr.color = color, Helper.SetA(spr.color, 255f), 0.3f));
-                    seq.AppendCallback(() => _ShowGravity(tileList, array--));
+                    seq.AppendCallback(() => _ShowGravity(tileList, index--));
                     seq.AppendInterval(0.5f);
                     seq.Append(DOTween.To(() => spr.color, color => spr.color = color, Helper.SetA(spr.color, 0f), 0.6f));
                     seq.AppendCallback(() =>
@@ -193,7 +193,7 @@ public partial class MatchManager : Singleton<MatchManager>
                         ReturnObject(ObjectPoolType.GRAVITYS, spr.gameObject);
                     });
                 });
-                array = tmp;
+                index = tmp;
                 yield return new WaitForSeconds(0.06f);
             }
         }
@@ -201,7 +201,7 @@ public partial class MatchManager : Singleton<MatchManager>
 
     IEnumerator BurstAbility(MapTile tile, bool isItem = false, bool isGoldTile = false)
     {
-        var baz = new List<Block>();
+        var destroyList = new List<Block>();
         isGoldTile |= UseGoldTile(tile);
         var max = Mathf.Abs(tile.X - GetCurrentMapPosX()) >= Mathf.Abs(tile.X - (GetCurrentMapPosX() + Constants.ROW - 1)) ? Mathf.Abs(tile.X - GetCurrentMapPosX()) : Mathf.Abs(tile.X - (GetCurrentMapPosX() + Constants.ROW - 1));
         var maxY = Mathf.Abs(tile.Y - GetCurrentMapPosY()) >= Mathf.Abs(tile.Y - (GetCurrentMapPosY() + Constants.COL - 1)) ? Mathf.Abs(tile.Y - GetCurrentMapPosY()) : Mathf.Abs(tile.Y - (GetCurrentMapPosY() + Constants.COL - 1));
@@ -217,7 +217,7 @@ public partial class MatchManager : Singleton<MatchManager>
         eff.Initialize(0f, false);
         yield return new WaitForSeconds(Constants.RAINBOW_FIRSTBLOCK_DESTROY_TIME);
 
-        tile.Block.Burst(ref baz);
+        tile.Block.Burst(ref destroyList);
         AbilityBurst(tile, isGoldTile, Constants.RAINBOW_START_WAITTIME, true, ScoreType.NORMAL, true);
         Singleton<AudioManager>.Instance.PlaySound("doublerainbow");
         yield return new WaitForSeconds(1.25f);
@@ -225,29 +225,29 @@ public partial class MatchManager : Singleton<MatchManager>
         for (int i = 1; i < max + maxY; i++)
         {
             bool flag = false;
-            flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX(), GetMapTile(tile.X - i, tile.Y), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-            flag |= BrustAbility(tile.X + i <= (GetCurrentMapPosX() + Constants.ROW - 1), GetMapTile(tile.X + i, tile.Y), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-            flag |= BrustAbility(tile.Y - i >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-            flag |= BrustAbility(tile.Y + i <= (GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X, tile.Y + i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
+            flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX(), GetMapTile(tile.X - i, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+            flag |= BrustAbility(tile.X + i <= (GetCurrentMapPosX() + Constants.ROW - 1), GetMapTile(tile.X + i, tile.Y), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+            flag |= BrustAbility(tile.Y - i >= GetCurrentMapPosY(), GetMapTile(tile.X, tile.Y - i), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+            flag |= BrustAbility(tile.Y + i <= (GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X, tile.Y + i), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
 
             if (i >= 1)
             {
-                flag |= BrustAbility(tile.X - (i - 1) >= GetCurrentMapPosX() && !(tile.Y - (i - 1) < GetCurrentMapPosY()), GetMapTile(tile.X - (i - 1), tile.Y - (i - 1)), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X - (i - 1) >= GetCurrentMapPosX() && !(tile.Y + (i - 1) > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X - (i - 1), tile.Y + (i - 1)), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X + (i - 1) <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y - (i - 1) < GetCurrentMapPosY()), GetMapTile(tile.X + (i - 1), tile.Y - (i - 1)), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X + (i - 1) <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y + (i - 1) > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X + (i - 1), tile.Y + (i - 1)), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X - (i - 1) >= GetCurrentMapPosX() && !(tile.Y - (i - 1) < GetCurrentMapPosY()), GetMapTile(tile.X - (i - 1), tile.Y - (i - 1)), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X - (i - 1) >= GetCurrentMapPosX() && !(tile.Y + (i - 1) > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X - (i - 1), tile.Y + (i - 1)), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X + (i - 1) <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y - (i - 1) < GetCurrentMapPosY()), GetMapTile(tile.X + (i - 1), tile.Y - (i - 1)), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X + (i - 1) <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y + (i - 1) > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X + (i - 1), tile.Y + (i - 1)), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
             }
 
             for (int j = i - 1; j > 0; j--)
             {
-                flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX() && !(tile.Y + j > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X - i, tile.Y + j), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX() && !(tile.Y - j < GetCurrentMapPosY()), GetMapTile(tile.X - i, tile.Y - j), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X + i <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y + j > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X + i, tile.Y + j), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X + i <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y - j < GetCurrentMapPosY()), GetMapTile(tile.X + i, tile.Y - j), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X + j <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y + i > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X + j, tile.Y + i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X - j >= GetCurrentMapPosX() && !(tile.Y + i > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X - j, tile.Y + i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X + j <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y - i < GetCurrentMapPosY()), GetMapTile(tile.X + j, tile.Y - i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
-                flag |= BrustAbility(tile.X - j >= GetCurrentMapPosX() && !(tile.Y - i < GetCurrentMapPosY()), GetMapTile(tile.X - j, tile.Y - i), ref baz, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX() && !(tile.Y + j > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X - i, tile.Y + j), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X - i >= GetCurrentMapPosX() && !(tile.Y - j < GetCurrentMapPosY()), GetMapTile(tile.X - i, tile.Y - j), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X + i <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y + j > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X + i, tile.Y + j), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X + i <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y - j < GetCurrentMapPosY()), GetMapTile(tile.X + i, tile.Y - j), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X + j <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y + i > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X + j, tile.Y + i), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X - j >= GetCurrentMapPosX() && !(tile.Y + i > GetCurrentMapPosY() + Constants.COL - 1), GetMapTile(tile.X - j, tile.Y + i), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X + j <= GetCurrentMapPosX() + Constants.ROW - 1 && !(tile.Y - i < GetCurrentMapPosY()), GetMapTile(tile.X + j, tile.Y - i), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
+                flag |= BrustAbility(tile.X - j >= GetCurrentMapPosX() && !(tile.Y - i < GetCurrentMapPosY()), GetMapTile(tile.X - j, tile.Y - i), ref destroyList, isGoldTile, Constants.BOMB_LAST_SPEED);
             }
 
             if (flag)
@@ -258,9 +258,9 @@ public partial class MatchManager : Singleton<MatchManager>
             yield return new WaitForSeconds(0.1f);
         }
         yield return new WaitForSeconds(0.5f);
-        for (int i = 0; i < baz.Count; i++)
+        for (int i = 0; i < destroyList.Count; i++)
         {
-            baz[i].Disible();
+            destroyList[i].Disible();
         }
         yield return null;
     }

@@ -84,7 +84,7 @@ public partial class MatchManager : Singleton<MatchManager>
 
         if (block.Code.Substring(0, 2) == "G2")
         {
-            for (int j = 1; j <= 9; j++)
+            for (int j = 1; j <= Constants.ROW; j++)
             {
                 retVal |= UseGoldTile(GetMapTile(A.X - j, A.Y));
                 retVal |= UseGoldTile(GetMapTile(A.X + j, A.Y));
@@ -92,7 +92,7 @@ public partial class MatchManager : Singleton<MatchManager>
         }
         else if (block.Code.Substring(0, 2) == "G3")
         {
-            for (int j = 1; j <= 9; j++)
+            for (int j = 1; j <= Constants.COL; j++)
             {
                 retVal |= UseGoldTile(GetMapTile(A.X, A.Y - j));
                 retVal |= UseGoldTile(GetMapTile(A.X, A.Y + j));

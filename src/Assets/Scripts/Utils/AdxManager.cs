@@ -188,16 +188,16 @@ public static class AdxManager
         else if (_isLoadedBanner[(int)type] && UserData.data.NoADS <= 0)
         {
             MoPubAndroid.ShowBanner(AllBannerID[(int)type], isEnable);
-            if ((int)type == (int)BannerType.Top)
+            if (type == BannerType.Top)
                 TopBannerGlow.Instance._IsActive = isEnable;
         }
         else if (_isLoadedBanner[(int)type] && UserData.data.NoADS >= 1)
         {
             MoPubAndroid.ShowBanner(AllBannerID[(int)type], false);
-            if((int)type == (int)BannerType.Top)
+            if(type == BannerType.Top)
                 TopBannerGlow.Instance._IsActive = false;
         }
-        else if((int)type == (int)BannerType.Top)
+        else if(type == BannerType.Top)
         {
             TopBannerGlow.Instance._IsActive = false;
         }

@@ -86,22 +86,22 @@ public static class CustomUtils
 
     public static int RandomArray(int[] index)
     {
-        int Temp = 0;
-        int RandomPrefabValue = 0;
+        int sum = 0;
+        int randomValue = 0;
         for (int i = 0; i < index.Length; ++i)
         {
-            Temp += index[i];
+            sum += index[i];
         }
-        RandomPrefabValue = Rand(0, Temp - 1);
+        randomValue = Rand(0, sum - 1);
 
-        Temp = 0;
+        sum = 0;
         for (int i = 0; i < index.Length; ++i)
         {
-            if (Temp <= RandomPrefabValue && RandomPrefabValue < Temp + index[i])
+            if (sum <= randomValue && randomValue < sum + index[i])
             {
                 return i;
             }
-            Temp += index[i];
+            sum += index[i];
         }
 
         return 0;
@@ -109,22 +109,22 @@ public static class CustomUtils
 
     public static int RandomArray(List<int> index)
     {
-        int Temp = 0;
-        int RandomPrefabValue = 0;
+        int sum = 0;
+        int randomValue = 0;
         for (int i = 0; i < index.Count; ++i)
         {
-            Temp += index[i];
+            sum += index[i];
         }
-        RandomPrefabValue = Rand(0, Temp - 1);
+        randomValue = Rand(0, sum - 1);
 
-        Temp = 0;
+        sum = 0;
         for (int i = 0; i < index.Count; ++i)
         {
-            if (Temp <= RandomPrefabValue && RandomPrefabValue < Temp + index[i])
+            if (sum <= randomValue && randomValue < sum + index[i])
             {
                 return i;
             }
-            Temp += index[i];
+            sum += index[i];
         }
 
         return 0;

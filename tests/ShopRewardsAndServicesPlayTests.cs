@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>One test a job of the game (19 to 27): shop, daily, diary, Google, back key, balloon, auto, Test scene, ads and audio.</summary>
-public class PlayJobsTests3
+/// <summary>Played as a person would: shop, daily, diary, Google, back key, balloon, auto, Test scene, ads and audio.</summary>
+public class ShopRewardsAndServicesPlayTests
 {
     [Fact]
     public void ShopShowsPricesAsksTheStoreWhichDoesNotPayAndGivesFreeAcornsForAnAd()

@@ -5,8 +5,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of the game (10 to 18): shuffle and hint, clear, out of moves, items, owl, story, pause, options, language.</summary>
-public class PlayJobsTests2
+/// <summary>Played as a person would: shuffle and hint, clear, out of moves, items, owl, story, pause, options, language.</summary>
+public class StagePlayAndSettingsTests
 {
     [Fact]
     public void IdleShowsAHintAndNoPossibleMoveShuffles()

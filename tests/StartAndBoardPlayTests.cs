@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of the game (1 to 9): start, prologue, title, map, stage start, matching, specials, pieces, missions.</summary>
-public class PlayJobsTests
+/// <summary>Played as a person would: start, prologue, title, map, stage start, matching, specials, pieces, missions.</summary>
+public class StartAndBoardPlayTests
 {
     [Fact]
     public void StartLoadsDataSavedProgressAndStartsTheSdks()
