@@ -146,25 +146,25 @@ public class AudioManager : Singleton<AudioManager>
         playingCout = 0;
     }
 
-    public void VolumeControl(float _flo)
+    public void VolumeControl(float _volume)
     {
-        _SFXValue = _flo;
-        _BGMValue = _flo;
+        _SFXValue = _volume;
+        _BGMValue = _volume;
     }
-    public void SFXVolumeControl(float _flo)
+    public void SFXVolumeControl(float _volume)
     {
         foreach (AudioSource source in audioSource)
         {
-            source.volume = _flo;
+            source.volume = _volume;
         }
-        SFXValue = _flo;
+        SFXValue = _volume;
     }
-    public void BGMVolumeControl(float _flo)
+    public void BGMVolumeControl(float _volume)
     {
-        BGMValue = _flo;
+        BGMValue = _volume;
         for (int i = 0; i < BGMTracks.Count; i++)
         {
-            BGMTracks[i].source.volume = _flo;
+            BGMTracks[i].source.volume = _volume;
         }
     }
 

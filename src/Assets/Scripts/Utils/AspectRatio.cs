@@ -5,67 +5,67 @@ public static class AspectRatio
 {
     public static Vector2 GetAspectRatio(int x, int y)
     {
-        float TestAspectFloat = (float)x / (float)y;
+        float aspectFloat = (float)x / (float)y;
 
-        int TestnumberOfTile = 0;
+        int numberOfTiles = 0;
         while (true)
         {
-            TestnumberOfTile++;
-            if (Math.Round(TestAspectFloat * TestnumberOfTile, 2) == Mathf.RoundToInt(TestAspectFloat * TestnumberOfTile))
+            numberOfTiles++;
+            if (Math.Round(aspectFloat * numberOfTiles, 2) == Mathf.RoundToInt(aspectFloat * numberOfTiles))
                 break;
         }
 
-        return new Vector2((float)Math.Round(TestAspectFloat * TestnumberOfTile, 2), TestnumberOfTile);
+        return new Vector2((float)Math.Round(aspectFloat * numberOfTiles, 2), numberOfTiles);
     }
 
     public static Vector2 GetAspectRatio(Vector2 xy)
     {
-        float TestAspectFloat = (float)xy.x / (float)xy.y;
+        float aspectFloat = (float)xy.x / (float)xy.y;
 
-        int TestnumberOfTile = 0;
+        int numberOfTiles = 0;
         while (true)
         {
-            TestnumberOfTile++;
-            if (Math.Round(TestAspectFloat * TestnumberOfTile, 2) == Mathf.RoundToInt(TestAspectFloat * TestnumberOfTile))
+            numberOfTiles++;
+            if (Math.Round(aspectFloat * numberOfTiles, 2) == Mathf.RoundToInt(aspectFloat * numberOfTiles))
                 break;
         }
 
-        return new Vector2((float)Math.Round(TestAspectFloat * TestnumberOfTile, 2), TestnumberOfTile);
+        return new Vector2((float)Math.Round(aspectFloat * numberOfTiles, 2), numberOfTiles);
     }
 
     public static Vector2 GetAspectRatio(int x, int y, bool debug)
     {
-        float TestAspectFloat = (float)x / (float)y;
+        float aspectFloat = (float)x / (float)y;
 
-        int TestnumberOfTile = 0;
+        int numberOfTiles = 0;
         while (true)
         {
-            TestnumberOfTile++;
-            if (Math.Round(TestAspectFloat * TestnumberOfTile, 2) == Mathf.RoundToInt(TestAspectFloat * TestnumberOfTile))
+            numberOfTiles++;
+            if (Math.Round(aspectFloat * numberOfTiles, 2) == Mathf.RoundToInt(aspectFloat * numberOfTiles))
                 break;
         }
         if (debug)
         {
-            Debug.Log("Aspect ratio is " + TestAspectFloat * TestnumberOfTile + ":" + TestnumberOfTile + " (Resolution: " + x + "x" + y + ")");
+            Debug.Log("Aspect ratio is " + aspectFloat * numberOfTiles + ":" + numberOfTiles + " (Resolution: " + x + "x" + y + ")");
         }
-        return new Vector2((float)Math.Round(TestAspectFloat * TestnumberOfTile, 2), TestnumberOfTile);
+        return new Vector2((float)Math.Round(aspectFloat * numberOfTiles, 2), numberOfTiles);
     }
 
     public static Vector2 GetAspectRatio(Vector2 xy, bool debug)
     {
-        float TestAspectFloat = (float)xy.x / (float)xy.y;
+        float aspectFloat = (float)xy.x / (float)xy.y;
 
-        int TestnumberOfTile = 0;
+        int numberOfTiles = 0;
         while (true)
         {
-            TestnumberOfTile++;
-            if (Math.Round(TestAspectFloat * TestnumberOfTile, 2) == Mathf.RoundToInt(TestAspectFloat * TestnumberOfTile))
+            numberOfTiles++;
+            if (Math.Round(aspectFloat * numberOfTiles, 2) == Mathf.RoundToInt(aspectFloat * numberOfTiles))
                 break;
         }
         if (debug)
         {
-            Debug.Log("Aspect ratio is " + TestAspectFloat * TestnumberOfTile + ":" + TestnumberOfTile + " (Resolution: " + xy.x + "x" + xy.y + ")");
+            Debug.Log("Aspect ratio is " + aspectFloat * numberOfTiles + ":" + numberOfTiles + " (Resolution: " + xy.x + "x" + xy.y + ")");
         }
-        return new Vector2((float)Math.Round(TestAspectFloat * TestnumberOfTile, 2), TestnumberOfTile);
+        return new Vector2((float)Math.Round(aspectFloat * numberOfTiles, 2), numberOfTiles);
     }
 }

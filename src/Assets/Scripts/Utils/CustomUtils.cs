@@ -69,9 +69,9 @@ public static class CustomUtils
 
     public static string ReadJsonPath(string path)
     {
-        TextAsset testData = Resources.Load(path) as TextAsset;
+        TextAsset textAsset = Resources.Load(path) as TextAsset;
 
-        return testData.text;
+        return textAsset.text;
     }
 
     public static int Rand(int min, int max)

@@ -71,8 +71,8 @@ public class ResultPopup : PopupInit
         resultAnim[star - 1].state.Event += State_Event;
 
         resultNPC.state.SetAnimation(0, "move_in", false).TrackTime = 0f;
-        resultNPC.state.Complete -= State_Complete1;
-        resultNPC.state.Complete += State_Complete1;
+        resultNPC.state.Complete -= NPCState_Complete;
+        resultNPC.state.Complete += NPCState_Complete;
         resultNPC.gameObject.SetActive(true);
         btn_Glow.SetActive(GameData.stage >= Constants.MAX_STAGE);
     }
@@ -115,7 +115,7 @@ public class ResultPopup : PopupInit
         }
     }
 
-    private void State_Complete1(TrackEntry trackEntry)
+    private void NPCState_Complete(TrackEntry trackEntry)
     {
         if (resultAnimation)
         {
@@ -123,20 +123,20 @@ public class ResultPopup : PopupInit
             {
                 resultNPC.state.SetAnimation(0, "action_win", false).TrackTime = 0f;
 
-                resultNPC.state.Complete -= State_Complete1;
-                resultNPC.state.Complete += State_Complete1;
+                resultNPC.state.Complete -= NPCState_Complete;
+                resultNPC.state.Complete += NPCState_Complete;
             }
             else if(trackEntry.Animation.Name == "action_win")
             {
                 resultNPC.state.SetAnimation(0, "move_out", false).TrackTime = 0f;
 
-                resultNPC.state.Complete -= State_Complete1;
-                resultNPC.state.Complete += State_Complete1;
+                resultNPC.state.Complete -= NPCState_Complete;
+                resultNPC.state.Complete += NPCState_Complete;
             }
             else
             {
                 resultNPC.state.SetAnimation(0, "move_in", false).TrackTime = 0f;
-                resultNPC.state.Complete -= State_Complete1;
+                resultNPC.state.Complete -= NPCState_Complete;
                 resultNPC.gameObject.SetActive(false);
 
                 if (UserData.data.Review <= 0 && UserData.data.Stage > GameSystemData.REVIEW_STAGE)
@@ -153,7 +153,7 @@ public class ResultPopup : PopupInit
         else
         {
             resultNPC.state.SetAnimation(0, "move_in", false).TrackTime = 0f;
-            resultNPC.state.Complete -= State_Complete1;
+            resultNPC.state.Complete -= NPCState_Complete;
             resultNPC.gameObject.SetActive(false);
             lb_StageNumber.gameObject.SetActive(true);
             lb_Score.gameObject.SetActive(true);
