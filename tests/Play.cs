@@ -118,7 +118,7 @@ public sealed class Play : IDisposable
             PlayerLoop.Frame();
         int[] palette = Enumerable.Range(0, 5).Where(c => c != avoid).ToArray();
         for (int r = fromRow; r <= toRow; r++)
-            for (int c = 1; c <= 9; c++)
+            for (int c = 1; c <= Constants.COL; c++)
             {
                 MapTile cell = Cell(r, c);
                 if (cell != null && cell.Block != null && cell.Block.BlockType == BlockType.GEM)
@@ -134,8 +134,8 @@ public sealed class Play : IDisposable
     // A board with no possible move: 2x2 tiles of four colours.
     public static void NoMoveBoard()
     {
-        for (int r = 1; r <= 9; r++)
-            for (int c = 1; c <= 9; c++)
+        for (int r = 1; r <= Constants.ROW; r++)
+            for (int c = 1; c <= Constants.COL; c++)
                 Put(r, c, "G1" + ((r % 2) * 2 + c % 2));
     }
 
