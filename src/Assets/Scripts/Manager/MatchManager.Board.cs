@@ -68,11 +68,11 @@ public partial class MatchManager : Singleton<MatchManager>
     {
         if (IsPossibleDrop(tile, subTile))
         {
-            if (IsGemState(subTile.Block) == GemState.NORMAL)
+            if (GetGemState(subTile.Block) == GemState.NORMAL)
             {
                 subTile.Block.GemState = GemState.DRAW;
             }
-            else if (IsGemState(subTile.Block) == GemState.PROTECTENORMAL)
+            else if (GetGemState(subTile.Block) == GemState.PROTECTENORMAL)
             {
                 subTile.Block.GemState = GemState.PROTECTEDRAW;
             }
@@ -80,9 +80,9 @@ public partial class MatchManager : Singleton<MatchManager>
             subTile.Block.transform.DOLocalMove(new Vector3(tile.transform.localPosition.x, tile.transform.localPosition.y, -2), subTile.Block.DropSpeed)
                 .SetEase(Ease.Linear).OnComplete(delegate ()
                 {
-                    if (IsGemState(tile.Block) == GemState.DRAW)
+                    if (GetGemState(tile.Block) == GemState.DRAW)
                         tile.Block.GemState = GemState.NORMAL;
-                    if (IsGemState(tile.Block) == GemState.PROTECTEDRAW)
+                    if (GetGemState(tile.Block) == GemState.PROTECTEDRAW)
                     {
                         tile.Block.GemState = GemState.PROTECTENORMAL;
                     }
@@ -100,7 +100,7 @@ public partial class MatchManager : Singleton<MatchManager>
     {
         if (IsPossibleDrop(tile, subTile))
         {
-            if(IsGemState(subTile.Block) == GemState.NORMAL || IsGemState(subTile.Block) == GemState.PROTECTENORMAL)
+            if(GetGemState(subTile.Block) == GemState.NORMAL || GetGemState(subTile.Block) == GemState.PROTECTENORMAL)
             {
                 subTile.Block.GemState = GemState.PROTECTEDRAW;
             }
@@ -133,7 +133,7 @@ public partial class MatchManager : Singleton<MatchManager>
                             {
                                 tileSprite.maskInteraction = SpriteMaskInteraction.None;
                             }
-                            if (IsGemState(tile.Block) == GemState.PROTECTEDRAW)
+                            if (GetGemState(tile.Block) == GemState.PROTECTEDRAW)
                             {
                                 if(tile.Block.GemBurst == GemBurst.BOMB)
                                 {
@@ -162,7 +162,7 @@ public partial class MatchManager : Singleton<MatchManager>
                             {
                                 tileSprite.maskInteraction = SpriteMaskInteraction.None;
                             }
-                            if (IsGemState(tile.Block) == GemState.PROTECTEDRAW)
+                            if (GetGemState(tile.Block) == GemState.PROTECTEDRAW)
                             {
                                 if (tile.Block.GemBurst == GemBurst.BOMB)
                                 {
@@ -203,7 +203,7 @@ public partial class MatchManager : Singleton<MatchManager>
                             {
                                 tileSprite.maskInteraction = SpriteMaskInteraction.None;
                             }
-                            if (IsGemState(tile.Block) == GemState.PROTECTEDRAW)
+                            if (GetGemState(tile.Block) == GemState.PROTECTEDRAW)
                             {
                                 if (tile.Block.GemBurst == GemBurst.BOMB)
                                 {
@@ -232,7 +232,7 @@ public partial class MatchManager : Singleton<MatchManager>
                             {
                                 tileSprite.maskInteraction = SpriteMaskInteraction.None;
                             }
-                            if (IsGemState(tile.Block) == GemState.PROTECTEDRAW)
+                            if (GetGemState(tile.Block) == GemState.PROTECTEDRAW)
                             {
                                 if (tile.Block.GemBurst == GemBurst.BOMB)
                                 {

@@ -301,7 +301,7 @@ public partial class MatchManager : Singleton<MatchManager>
                     {
                         if (GetLock(subTile.X, subTile.Y) == null)
                         {
-                            if (IsGemState(subTile.Block) == GemState.NORMAL || IsGemState(subTile.Block) == GemState.PROTECTENORMAL)
+                            if (GetGemState(subTile.Block) == GemState.NORMAL || GetGemState(subTile.Block) == GemState.PROTECTENORMAL)
                             {
                                 return true;
                             }

@@ -3,9 +3,9 @@ using UnityEngine;
 
 public partial class MatchManager : Singleton<MatchManager>
 {
-    #region Math
+    #region Queries
 
-    public GemState IsGemState(MapTile A)
+    public GemState GetGemState(MapTile A)
     {
         if (A == null)
         {
@@ -22,7 +22,7 @@ public partial class MatchManager : Singleton<MatchManager>
         }
     }
 
-    public GemState IsGemState(Block A)
+    public GemState GetGemState(Block A)
     {
         if (A == null)
         {
@@ -546,7 +546,7 @@ public partial class MatchManager : Singleton<MatchManager>
             
             if (GetBlock(GetReverseDirectionTile(tile)) != null)
             {
-                if(IsGemState(GetBlock(GetReverseDirectionTile(tile))) != GemState.NONE)
+                if(GetGemState(GetBlock(GetReverseDirectionTile(tile))) != GemState.NONE)
                 {
                     return false;
                 }

@@ -182,7 +182,7 @@ public partial class MatchManager : Singleton<MatchManager>
         {
             if (code[0..2] != "G1")
             {
-                sameBlockList.RemoveAll(x => { return IsAbilityGem(x) || IsGemState(x) == GemState.NORMAL; });
+                sameBlockList.RemoveAll(x => { return IsAbilityGem(x) || GetGemState(x) == GemState.NORMAL; });
             }
         }
 
@@ -433,7 +433,7 @@ public partial class MatchManager : Singleton<MatchManager>
             {
                 tile.FillGoldTile();
             }
-            if (tile.Block != null && (IsGemState(tile.Block) == GemState.NORMAL || IsGemState(tile.Block) == GemState.DRAW))
+            if (tile.Block != null && (GetGemState(tile.Block) == GemState.NORMAL || GetGemState(tile.Block) == GemState.DRAW))
             {
                 if (IsCurrentMapGem(tile))
                 {
@@ -477,7 +477,7 @@ public partial class MatchManager : Singleton<MatchManager>
 
                 if (GetBlock(i,j).GemColor == color)
                 {
-                    if (IsGemState(GetBlock(i, j)) == GemState.NORMAL || IsGemState(GetBlock(i, j)) == GemState.DRAW)
+                    if (GetGemState(GetBlock(i, j)) == GemState.NORMAL || GetGemState(GetBlock(i, j)) == GemState.DRAW)
                     {
                         sameColorList.Add(GetMapTile(i, j).Block);
                         GetBlock(i,j).GemState = GemState.PROTECTED;

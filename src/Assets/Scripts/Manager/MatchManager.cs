@@ -335,7 +335,7 @@ public partial class MatchManager : Singleton<MatchManager>
         else
         {
             if (IsGem(GetBlock(center.X + posX, center.Y + posY)) && IsSameColor(tile, GetMapTile(center.X + posX, center.Y + posY)) &&
-                IsGemState(GetBlock(center.X + posX, center.Y + posY)) == GemState.NORMAL && IsCurrentMapGem(GetMapTile(center.X + posX, center.Y + posY)))
+                GetGemState(GetBlock(center.X + posX, center.Y + posY)) == GemState.NORMAL && IsCurrentMapGem(GetMapTile(center.X + posX, center.Y + posY)))
             {
                 if (GetLock(center.X + posX, center.Y + posY) != null)
                 {
@@ -613,7 +613,7 @@ public partial class MatchManager : Singleton<MatchManager>
                         {
                             isGoldTile |= UseGoldTileAbility(tile);
                         }
-                        if (IsGemState(tile.Block) != GemState.NORMAL)
+                        if (GetGemState(tile.Block) != GemState.NORMAL)
                             return false;
                     }
                     foreach (var tile in matching)
@@ -691,7 +691,7 @@ public partial class MatchManager : Singleton<MatchManager>
                         {
                             isGoldTile |= UseGoldTileAbility(tile);
                         }
-                        if (IsGemState(tile.Block) != GemState.NORMAL)
+                        if (GetGemState(tile.Block) != GemState.NORMAL)
                             yield break;
                     }
                     foreach (var tile in matching)
