@@ -72,7 +72,7 @@ public static class GameCenter {
 		{
 			mAuthenticating = false;
 			if (_success) {
-				(Social.Active as PlayGamesPlatform).SetGravityForPopups(global::GooglePlayGames.BasicApi.Gravity.BOTTOM);
+				(Social.Active as PlayGamesPlatform).SetGravityForPopups(Gravity.BOTTOM);
 			}
 			if (mOnLoginCallback != null) {
 				mOnLoginCallback(_success);		
